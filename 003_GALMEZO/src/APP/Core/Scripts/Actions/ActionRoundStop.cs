@@ -1,0 +1,89 @@
+using BaseExtentionLibrary.Extentions;
+using GALMEZO.Core.Devices;
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Xml;
+
+namespace GALMEZO.Core.Scripts
+{
+    internal class ActionRoundStop : ActionOnPlayer
+    {
+        public ActionRoundStop(CustomEventExecutor eventExecutor) : base(eventExecutor) => SERIALIZATION_VERSION = 1.1;
+
+        public ParameterInteger paramSoundNumber => (ParameterInteger)parameters["paramSoundNumber"];
+
+        protected override void initializeParams()
+        {
+            try
+            {
+                parameters.Add("paramSoundNumber", new ParameterInteger(this, true) { paramValue = 1 });
+            }
+            catch
+            {
+                BaseExtentionLibrary.xLog.LogMethod(this);
+                throw;
+            }
+        }
+
+        protected override async Task executeActionAsync(Dictionary<string, object> inputs, CancellationToken cancellationToken)
+        {
+            try
+            {
+                script.onRoundFinished();
+
+                IEnumerable<GameSet> targets = getTargets(inputs);
+                var tasks = new List<Task>();
+
+                foreach (GameSet target in targets)
+                {
+                    cancellationToken.ThrowIfCancellationRequested();
+
+                    tasks.Add(target.stopRoundAsync((byte)paramSoundNumber.paramValue, cancellationToken));
+                }
+
+                await Task.WhenAll(tasks);
+            }
+            catch
+            {
+                BaseExtentionLibrary.xLog.LogMethod(this);
+                throw;
+            }
+        }
+
+        public override void Read(XmlElement element)
+        {
+            try
+            {
+                double loadedSerVersion = double.Parse(element.GetAttribute("SERIALIZATION_VERSION"), CultureInfo.InvariantCulture);
+                Comment = element.GetAttribute("Comment");
+                foreach (XmlElement parameter in element["Parameters"])
+                {
+                    string name = parameter.GetAttribute("Name");
+
+                    if (name.Equals("paramSound") && loadedSerVersion < 1.1)
+                    {
+                        var paramS = new ParameterEnum<Core.Sounds.Sound.EventType>(this, false) { paramValue = Core.Sounds.Sound.EventType.RoundFinish };
+                        paramS.Read(parameter);
+                        paramSoundNumber.paramValue = (ushort)paramS.paramValue + 1;
+                    }
+                    else
+                    {
+                        parameters[name].Read(parameter);
+                    }
+                }
+
+                string SensorFullPath = element.GetAttribute("target");
+                target = ITargetExtension.ITargetFromPath(eventExecutor, SensorFullPath);
+            }
+            catch
+            {
+                BaseExtentionLibrary.xLog.LogMethod(this);
+                throw;
+            }
+        }
+    }
+}

@@ -1,0 +1,34 @@
+using BaseExtentionLibrary;
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+namespace GALMEZO.Core.Scripts
+{
+    public class ActionCounterRun : ActionNoTargetCustom
+    {
+        public ParameterCounter paramCounter => parameters["paramCounter"] as ParameterCounter;
+        public ActionCounterRun(CustomEventExecutor eventExecutor) : base(eventExecutor)
+        {
+        }
+        protected override void initializeParams()
+        {
+            try
+            {
+                parameters.Add("paramCounter", new ParameterCounter(this, true));
+            }
+            catch { xLog.LogMethod(this); throw; }
+        }
+
+        protected async override Task executeActionAsync(Dictionary<string, object> inputs, System.Threading.CancellationToken cancellationToken)
+        {
+            try
+            {
+                await Task.Run(() =>
+                {
+                    paramCounter.paramValue.run();
+                }, cancellationToken);
+            }
+            catch { xLog.LogMethod(this); throw; }
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace GALMEZO.Views.Dialogs
+{
+    public class CustomDialogPage : MainWindow.CustomDialogPage
+    {
+        
+    }
+}

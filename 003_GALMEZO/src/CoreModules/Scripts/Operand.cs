@@ -1,0 +1,12 @@
+namespace GALMEZO.Core.Scripts
+{
+    public enum Operand
+    {
+        Equal,
+        NotEqual,
+        Greater,
+        Less,
+        GreaterOrEqual,
+        LessOrEqual,
+    }
+}

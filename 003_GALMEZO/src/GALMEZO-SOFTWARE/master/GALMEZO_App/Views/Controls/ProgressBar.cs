@@ -1,0 +1,7 @@
+namespace GALMEZO.Views.Controls
+{
+    public class ProgressBar : System.Windows.Controls.ProgressBar
+    {
+
+    }
+}

@@ -1,0 +1,7 @@
+namespace GALMEZO.Core.Devices
+{
+    public interface ITag
+    {
+        int Tag { get; set; }
+    }
+}
