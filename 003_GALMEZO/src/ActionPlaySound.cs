@@ -1,6 +1,3 @@
-using BaseExtentionLibrary.Reflection.Serialization.Json;
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Tables;
 using NAudio.Dsp;
 using NAudio.Gui;
 using NAudio.Wave;

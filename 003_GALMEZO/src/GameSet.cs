@@ -8,6 +8,7 @@ using static GALMEZO.Core.Commands.AULCommands;
 using static GALMEZO.Core.Commands.EventsCommand;
 using static GALMEZO.Core.Scripts.Team;
 using Newtonsoft.Json;
+using BaseExtentionLibrary;
 
 namespace GALMEZO.Core.Devices
 {
@@ -170,7 +171,7 @@ namespace GALMEZO.Core.Devices
 				this.team = team;
 				settings = null;
 				//принудительно обновляем настройки из команды
-				if (Core.Instance.state == Core.CoreState.csWaitingGameset)
+				if (Core.Instance.state == Core.SystemState.Idle)
 				{
 					healthPoints = settings?.healthPoints.GetHealthPoints() ?? 0;
 					TrySwitchOnLEDsAsync();

@@ -495,7 +495,7 @@ namespace GALMEZO.Core.Devices {
                                 await executeRamAsync(ctsForRunScript.Token);
                                 RunProgress = 1;
 
-                                if (Core.Instance.state == Core.State.CyberGame) {
+                                if (Core.Instance.state == Core.SystemState.Idle) {
                                     await ((GameSet)this).TrySwitchOnLEDsAsync(ctsForRunScript.Token);
                                 }
                             }

@@ -81,7 +81,7 @@ namespace GALMEZO.Views.Dialogs
             }
         }
 
-        public string DefaultNameWatermark => Resources.ResourceManager.GetString("gamesetName" + device.userFriendlyID.ToString("D2"), Resources.Culture);
+        public string DefaultNameWatermark => Properties.Resources.ResourceManager.GetString("gamesetName" + device.userFriendlyID.ToString("D2"), Properties.Resources.Culture);
         private bool _isSetForAll;
 
         public bool isSetForAll

@@ -1,7 +1,7 @@
 using BaseExtentionLibrary;
 using BaseExtentionLibrary.Extentions;
 using GALMEZO.Database;
-using PlotCanvas;
+using static GALMEZO.PlotCanvas;
 using System;
 using System.Collections.Generic;
 using System.Data.Entity;

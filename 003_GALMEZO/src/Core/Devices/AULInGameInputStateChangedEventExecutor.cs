@@ -1,4 +1,4 @@
-    using AUL;
+    using static GALMEZO.Core.AUL;
 
 
     namespace GALMEZO.Core.Devices

@@ -267,7 +267,7 @@ namespace GALMEZO.Core.Scripts
             {
                 foreach (GameSet g in devices)
                 {
-                    script.moveDevice(g, this);
+                    script.moveDevice(g, this, null);
                 }
             }
             catch (Exception)

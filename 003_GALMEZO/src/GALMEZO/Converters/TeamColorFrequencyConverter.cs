@@ -1,4 +1,4 @@
-using GALMEZO.Core.Scripts.Team;
+using static GALMEZO.Core.Scripts.Team;
 using System;
 using System.Globalization;
 using System.Windows.Data;

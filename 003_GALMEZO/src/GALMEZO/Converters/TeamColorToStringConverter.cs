@@ -1,4 +1,4 @@
-using GALMEZO.Core.Scripts.Team;
+using static GALMEZO.Core.Scripts.Team;
 using GALMEZO.Properties;
 using System;
 using System.Diagnostics.CodeAnalysis;

@@ -1,5 +1,4 @@
 using GALMEZO.Properties;
-using Extentions;
 using System;
 using System.Globalization;
 using System.Windows.Data;

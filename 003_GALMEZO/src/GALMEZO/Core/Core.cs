@@ -591,7 +591,7 @@ namespace GALMEZO.Core
         if (!GlobalSettings.Instance.ShowStatisticsDialog)
           return;
 
-        if ((await QuestionDialogPage.ShowAndWaitAsync(Resources.dialogQuestionGameOver, Resources.questionPrintStatistics)).Result == QuestionDialogPage.Result.Yes)
+        if ((await QuestionDialogPage.ShowAndWaitAsync(Resources.dialogQuestionGameOver, Resources.questionPrintStatistics)).Result == QuestionDialogPage.Answer.Yes)
         {
           if (!Directory.Exists(ConfigurationSettings.TmpDirectory))
             Directory.CreateDirectory(ConfigurationSettings.TmpDirectory);

@@ -8,7 +8,6 @@ using System.IO;
 using System.Threading.Tasks;
 using BaseExtentionLibrary.Extentions;
 using System.Reflection;
-using GALMEZO.Core.Weapons;
 using System.Collections.Immutable;
 using System.IO.Compression;
 using System.Security.AccessControl;

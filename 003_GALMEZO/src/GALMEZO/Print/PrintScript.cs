@@ -2,11 +2,11 @@ using BaseExtentionLibrary;
 using GALMEZO.Database;
 using GALMEZO.Properties;
 using DocLibrary;
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Tables;
-using MigraDoc.Rendering;
-using PdfSharp.Drawing;
-using PdfSharp.Pdf;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.Tables;
+using MigraDocCore.Rendering;
+using PdfSharpCore.Drawing;
+using PdfSharpCore.Pdf;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -191,7 +191,7 @@ namespace GALMEZO.Print
                 {
                     //assembly is resource path
                     string fn = ConfigurationSettings.saveResourceToTmpFile("GALMEZO.Resources.print_logo_head.jpg");
-                    MigraDoc.DocumentObjectModel.Shapes.Image imgLogo =
+                    MigraDocCore.DocumentObjectModel.Shapes.Image imgLogo =
                         row.Cells[0].AddImage(fn);
                     imgLogo.Width = row.Height;
                     imgLogo.Height = row.Height;
@@ -201,7 +201,7 @@ namespace GALMEZO.Print
                     if (File.Exists(pf))
                     {
                         //filePath
-                        MigraDoc.DocumentObjectModel.Shapes.Image imgLogo =
+                        MigraDocCore.DocumentObjectModel.Shapes.Image imgLogo =
                             row.Cells[0].AddImage(pf);
                         imgLogo.Width = row.Height;
                         imgLogo.Height = row.Height;
@@ -243,7 +243,7 @@ namespace GALMEZO.Print
                 table.AddColumn(w);
 
                 table.Borders.Top.Visible = true;
-                table.Borders.Top.Color = new MigraDoc.DocumentObjectModel.Color(0, 0, 0);
+                table.Borders.Top.Color = new MigraDocCore.DocumentObjectModel.Color(0, 0, 0);
                 table.Borders.Top.Width = "0.1mm";
 
                 table.LeftPadding = Unit.FromMillimeter(0);
@@ -275,7 +275,7 @@ namespace GALMEZO.Print
                     row.TopPadding = "4mm";
                     row.Cells[0].MergeRight = 1;
 
-                    MigraDoc.DocumentObjectModel.Shapes.Image imgLogo =
+                    MigraDocCore.DocumentObjectModel.Shapes.Image imgLogo =
                         row.Cells[0].AddImage(logo);
 
                     imgLogo.Width = w * 2;
@@ -360,7 +360,7 @@ namespace GALMEZO.Print
                     }
                 }
 
-                table.Rows.VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                table.Rows.VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
                 table.Rows.Alignment = RowAlignment.Left;
                 Row headerRow = table.AddRow();
                 headerRow.BottomPadding = "3mm";
@@ -393,7 +393,7 @@ namespace GALMEZO.Print
                         var b = table.Rows[nbest[i]].Cells[i].Borders.Bottom;
                         b.Visible = true;
                         b.Width = "0.5mm";
-                        b.Color = new MigraDoc.DocumentObjectModel.Color(0, 0, 0);
+                        b.Color = new MigraDocCore.DocumentObjectModel.Color(0, 0, 0);
                     }
                 }
 
@@ -556,7 +556,7 @@ namespace GALMEZO.Print
             }
         }
 
-        protected void AddTableRating(MigraDoc.DocumentObjectModel.Tables.Table table,
+        protected void AddTableRating(MigraDocCore.DocumentObjectModel.Tables.Table table,
             Rating ratingLeft, Rating ratingRight,
             string addText = "")
         {
@@ -570,7 +570,7 @@ namespace GALMEZO.Print
                 Rating r = ratingLeft;
                 row.Cells[0].Format.Alignment = ParagraphAlignment.Center;
                 row.Cells[0].VerticalAlignment = VerticalAlignment.Center;
-                MigraDoc.DocumentObjectModel.Shapes.Image imgDest =
+                MigraDocCore.DocumentObjectModel.Shapes.Image imgDest =
                    row.Cells[0].AddImage(r.GetFile);
                 imgDest.Width = 100;
                 imgDest.Height = 100;
@@ -592,7 +592,7 @@ namespace GALMEZO.Print
                 r = ratingRight;
                 row.Cells[3].Format.Alignment = ParagraphAlignment.Center;
                 row.Cells[3].VerticalAlignment = VerticalAlignment.Center;
-                MigraDoc.DocumentObjectModel.Shapes.Image imgSleepy
+                MigraDocCore.DocumentObjectModel.Shapes.Image imgSleepy
                    = row.Cells[3].AddImage(r.GetFile);
                 imgSleepy.Width = 100;
                 imgSleepy.Height = 100;
@@ -602,20 +602,20 @@ namespace GALMEZO.Print
                 p0.Format.SpaceAfter = 1;
                 p0.Format.Font.Bold = true;
                 p0.Format.Font.Size = 16;
-                p0.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
+                p0.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
 
                 Paragraph p1 = row.Cells[2].AddParagraph(r.Name);
                 p1.Format.SpaceAfter = 15;
-                p1.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
+                p1.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
 
                 Paragraph p2 = row.Cells[2].AddParagraph(r.Desc);
                 p2.Format.SpaceAfter = 1;
-                p2.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
+                p2.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
 
                 Paragraph p4 = row.Cells[2].AddParagraph(r.Score + addText);
                 p4.Format.Font.Bold = true;
                 p4.Format.Font.Size = 16;
-                p4.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
+                p4.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
             }
             catch
             {

@@ -1,4 +1,4 @@
-using GALMEZO.Commands.Settings;
+using static GALMEZO.Commands.Settings;
 using GALMEZO.Properties;
 using System;
 using System.Collections.Generic;

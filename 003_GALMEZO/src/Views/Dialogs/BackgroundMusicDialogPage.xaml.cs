@@ -111,7 +111,7 @@ namespace GALMEZO.Views.Dialogs
                     {
                         foreach (ActionPlaySound p in i.actions.Where(t => t is ActionPlaySound))
                         {
-                            if ((ActionPlaySound.SoundType)p.paramSoundType.paramValue == ActionPlaySound.SoundType.external)
+                            if ((ActionPlaySound.SoundType)p.paramSoundType.paramValue == ActionPlaySound.SoundType.Background)
                             {
                                 var q = p.paramSound.paramValue.Name;
                                 this.selected = p.paramSound.paramValue;
@@ -137,7 +137,7 @@ namespace GALMEZO.Views.Dialogs
                     foreach (GameStartedEventExecutor teamGameStartEventExecutor in Script.events.Where(t => t is GameStartedEventExecutor).ToArray())
                         foreach (ActionPlaySound action in teamGameStartEventExecutor.actions.Where(t => t is ActionPlaySound))
                         {
-                            if ((ActionPlaySound.SoundType)action.paramSoundType.paramValue == ActionPlaySound.SoundType.external)
+                            if ((ActionPlaySound.SoundType)action.paramSoundType.paramValue == ActionPlaySound.SoundType.Background)
                             {
                                 action.paramSound.paramValue = selected;
                                 if (Mute)

@@ -30,7 +30,7 @@ namespace GALMEZO.Commands
                 try
                 {
                     User newUser = new User();
-                    var allPermissions = Permission.GET_ALL_PERMISSIONS();
+                    var allPermissions = Database.Permission.GET_ALL_PERMISSIONS();
                     foreach (var item in allPermissions)
                         newUser.Permissions.Add(new Permission { PermissionGuid = item, IsEnabled = false });
 

@@ -10,12 +10,10 @@ using System.Windows.Controls;
 using System.Runtime.CompilerServices;
 using System.Windows.Markup;
 using BaseExtentionLibrary.Extentions;
-using BaseExtentionLibrary.Holders;
 using System.Windows.Documents;
 using System.Xml;
 using GALMEZO.Core;
 using GALMEZO.Core.Scripts;
-using GALMEZO.Core.Transfer.XmlTransferObject;
 using GALMEZO.Core.Devices;
 
 namespace GALMEZO.Views.Dialogs

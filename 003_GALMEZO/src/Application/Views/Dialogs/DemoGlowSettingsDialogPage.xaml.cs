@@ -8,8 +8,7 @@ using System.Windows.Controls;
 using System.Runtime.CompilerServices;
 using System.Windows.Markup;
 using BaseExtentionLibrary.Extentions;
-using BaseExtentionLibrary.Holders;
-using GALMEZO.Core.Scripts.Team;
+using static GALMEZO.Core.Scripts.Team;
 using GALMEZO.Properties;
 
 namespace GALMEZO.Views.Dialogs

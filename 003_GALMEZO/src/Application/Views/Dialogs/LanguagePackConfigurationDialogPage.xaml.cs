@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Controls;
 using BaseExtentionLibrary.Extentions;
 using DocLibrary;
-using DocLibrary.Extentions;
 using Newtonsoft.Json;
 using GALMEZO.Core;
 using GALMEZO.Properties;

@@ -3,7 +3,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Forms;
 using BaseExtentionLibrary.Extentions;
-using GALMEZO.Core.Scripts.Team;
+using static GALMEZO.Core.Scripts.Team;
 using GALMEZO.Database;
 using GALMEZO.Properties;
 using MessageBox = System.Windows.MessageBox;

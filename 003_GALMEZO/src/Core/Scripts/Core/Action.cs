@@ -95,7 +95,7 @@ namespace GALMEZO.Core.Scripts
                 {
                     parameter.Value.PropertyChanged += (object sender, PropertyChangedEventArgs eventArgs) =>
                     {
-                        if (eventArgs.PropertyName.Equals(nameof(IConfiguredInfo.isEnabled)))
+                        if (eventArgs.PropertyName.Equals(nameof(Parameter.isEnabled)))
                         {
                             ParameterStateChanged?.Invoke(this, parameter.Value);
                             this.NotifyPropertyChanged(PropertyChanged, nameof(disabledParameters));

@@ -150,7 +150,7 @@ namespace GALMEZO.Core.Scripts
             {
                 try
                 {
-                    var file_xml = Configuring.ConfigurationSettings.SaveScript(team.script);
+                    var file_xml = GALMEZO.ConfigurationSettings.SaveScript(team.script);
                     XElement new_Event = XElement.Parse(part);
                     var xDoc = XDocument.Load(file_xml);
                     xDoc.Elements("Script").Elements("Teams").Elements("Team").Where(c => c.Attribute("Nameru").Value == team.Name || c.Attribute("Nameen").Value == team.Name).Elements("AULs").FirstOrDefault().Add(new_Event);
@@ -159,7 +159,7 @@ namespace GALMEZO.Core.Scripts
                 catch (Exception e)
                 {
                 }
-                Configuring.ConfigurationSettings.ReloadScript(team.script);
+                GALMEZO.ConfigurationSettings.ReloadScript(team.script);
             }
         }
     }

@@ -1,8 +1,7 @@
 using System.Collections.Generic;
 using GALMEZO.Core;
 using GALMEZO.Core.Devices;
-using GALMEZO.Core.Radio;
-using GALMEZO.Core.Scripts.Team;
+using static GALMEZO.Core.Scripts.Team;
 using GALMEZO.Core.Scripts;
 using GALMEZO.Core.Commands;
 using BaseExtentionLibrary;

@@ -34,7 +34,7 @@ namespace GALMEZO.Core.Commands
             return 11;
         }
 
-        protected override IEnumerable<byte> onPrepareBody(Radio.Base radioBase)
+        protected override IEnumerable<byte> onPrepareBody(Base radioBase)
         {
             try
             {

@@ -1,5 +1,4 @@
 using GALMEZO.Core.Devices;
-using GALMEZO.Core.Radio;
 using System.Linq;
 using BaseExtentionLibrary;
 using BaseExtentionLibrary.Extentions;

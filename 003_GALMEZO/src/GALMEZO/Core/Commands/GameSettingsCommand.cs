@@ -1,9 +1,8 @@
 using GALMEZO.Core.Devices;
-using GALMEZO.Core.Radio;
 using System.Collections.Generic;
 using BaseExtentionLibrary;
 using BaseExtentionLibrary.Extentions;
-using GALMEZO.Core.Scripts.Team;
+using static GALMEZO.Core.Scripts.Team;
 using GALMEZO.Core;
 using GALMEZO.Core.Scripts;
 
@@ -25,7 +24,7 @@ namespace GALMEZO.Core.Commands
         {
             try
             {
-                return Data.TeamColorBrightness[color][brightness];
+                return Team.TeamColorBrightness[color][brightness];
             }
             catch
             {

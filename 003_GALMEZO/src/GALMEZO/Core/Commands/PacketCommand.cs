@@ -4,7 +4,6 @@ using System.Linq;
 using BaseExtentionLibrary;
 using GALMEZO.Core.Scripts;
 using GALMEZO.Core;
-using GALMEZO.Core.Radio;
 
 
 namespace GALMEZO.Core.Commands

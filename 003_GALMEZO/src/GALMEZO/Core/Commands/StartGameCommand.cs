@@ -1,5 +1,4 @@
 using GALMEZO.Core.Devices;
-using GALMEZO.Core.Radio;
 using System.Collections.Generic;
 using GALMEZO.Core.Scripts;
 using GALMEZO.Core;

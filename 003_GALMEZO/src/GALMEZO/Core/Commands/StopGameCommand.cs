@@ -1,9 +1,8 @@
-using GALMEZO.Core.Scripts.Team;
+using static GALMEZO.Core.Scripts.Team;
 using System.Collections.Generic;
 using BaseExtentionLibrary;
 using BaseExtentionLibrary.Extentions;
 using GALMEZO.Core.Devices;
-using GALMEZO.Core.Radio;
 using GALMEZO.Core.Scripts;
 using GALMEZO.Core;
 

@@ -1,6 +1,6 @@
 using BaseExtentionLibrary;
 using BaseExtentionLibrary.Extentions;
-using GALMEZO.Core.Scripts.Team;
+using static GALMEZO.Core.Scripts.Team;
 using System;
 using System.ComponentModel;
 using System.Xml;
@@ -60,7 +60,7 @@ namespace GALMEZO.Core.Devices
         /// <summary>
         /// Время между выстрелами
         /// </summary>
-        public TimeBetweenShots timeBetweenShots { get; set; } = TimeBetweenShots.tb1s;
+        public TimeBetweenShots timeBetweenShots { get; set; } = TimeBetweenShots.tbs1_00s;
         /// <summary>
         /// Кол-во (ХП)
         /// </summary>

@@ -4,7 +4,7 @@ using BaseExtentionLibrary;
 using BaseExtentionLibrary.Extentions;
 using GALMEZO.Database;
 using System;
-using GALMEZO.Core.Base;
+using static GALMEZO.Core.Base;
 
 namespace GALMEZO.Database
 {

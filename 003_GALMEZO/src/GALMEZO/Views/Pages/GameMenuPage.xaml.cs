@@ -2,8 +2,6 @@ using BaseExtentionLibrary;
 using GALMEZO.Core;
 using GALMEZO.Core.Scripts;
 using GALMEZO.Database;
-using GALMEZO.Toolkit.Commands;
-using GALMEZO.Views.MessageBoxs;
 using System;
 using System.Linq;
 using System.Windows;

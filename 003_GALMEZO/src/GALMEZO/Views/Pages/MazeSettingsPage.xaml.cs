@@ -1,8 +1,6 @@
 using BaseExtentionLibrary;
 using GALMEZO.Core.Scripts;
 using GALMEZO.Database;
-using GALMEZO.Models;
-using GALMEZO.Views.MessageBoxs;
 using System.Windows.Controls;
 
 namespace GALMEZO

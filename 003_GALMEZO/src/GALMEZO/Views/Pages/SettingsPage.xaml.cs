@@ -18,7 +18,7 @@ using DocLibrary.Properties;
 using GALMEZO.Core;
 using NAudio.Wave;
 using GALMEZO.Core.Scripts;
-using GALMEZO.Core.Scripts.Team;
+using static GALMEZO.Core.Scripts.Team;
 using System.Net;
 using System.IO;
 using GALMEZO.Properties;

@@ -11,7 +11,6 @@ using System.Threading;
 using System.Windows.Controls;
 using GALMEZO.Database;
 using System.Windows;
-using GALMEZO.Extentions.WindowExtentionNamespace;
 using System.Data.SqlClient;
 
 namespace GALMEZO.Views.Pages

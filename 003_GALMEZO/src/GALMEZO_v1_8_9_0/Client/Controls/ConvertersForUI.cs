@@ -2,8 +2,9 @@ using System;
 using System.Globalization;
 using System.Windows.Data;
 using GALMEZO.Core;
-using GALMEZO.Core.AUL;
-using GALMEZO.Core.Commands.EventsCommand;
+using GALMEZO.Core.Commands;
+using static GALMEZO.Core.AUL;
+using static GALMEZO.Core.Commands.EventsCommand;
 using GALMEZO.Core.Devices;
 using GALMEZO.Core.Scripts;
 

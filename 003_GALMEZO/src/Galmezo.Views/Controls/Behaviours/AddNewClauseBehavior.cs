@@ -1,6 +1,6 @@
-using GALMEZO.Core.AUL;
-using GALMEZO.Core.Commands.EventsCommand;
-using GALMEZO.Core.Devices.GameSet;
+using static GALMEZO.Core.AUL;
+using static GALMEZO.Core.Commands.EventsCommand;
+using static GALMEZO.Core.Devices.GameSet;
 using GALMEZO.Core.Scripts;
 using System;
 using System.ComponentModel;

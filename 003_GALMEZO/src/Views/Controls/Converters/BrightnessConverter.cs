@@ -2,7 +2,7 @@ using System;
 using System.Windows.Data;
 using System.Globalization;
 using GALMEZO.Properties;
-using GALMEZO.Core.AUL;
+using static GALMEZO.Core.AUL;
 
 namespace GALMEZO.Views.Controls.Converters
 {

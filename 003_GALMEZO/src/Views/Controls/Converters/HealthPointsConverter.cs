@@ -2,7 +2,7 @@ using System;
 using System.Windows.Data;
 using System.Globalization;
 using GALMEZO.Properties;
-using GALMEZO.Core.Scripts.Team;
+using static GALMEZO.Core.Scripts.Team;
 
 namespace GALMEZO.Views.Controls.Converters
 {

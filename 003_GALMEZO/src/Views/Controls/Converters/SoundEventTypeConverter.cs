@@ -19,43 +19,43 @@ namespace GALMEZO.Views.Controls.Converters
 
             switch (soundEvent)
             {
-                case (UInt16)Sound.EventType.off:
+                case (UInt16)Sound.EventType.NoRadioSignal:
                     name = Resources.soundEventType0;
                     break;
 
-                case (UInt16)Sound.EventType.youHit:
+                case (UInt16)Sound.EventType.StartGame:
                     name = Resources.soundEventType1;
                     break;
 
-                case (UInt16)Sound.EventType.youKilled:
+                case (UInt16)Sound.EventType.FinishGame:
                     name = Resources.soundEventType2;
                     break;
 
-                case (UInt16)Sound.EventType.youDead:
+                case (UInt16)Sound.EventType.RevivalPlayer:
                     name = Resources.soundEventType3;
                     break;
 
-                case (UInt16)Sound.EventType.youTeammateFriendlyHit:
+                case (UInt16)Sound.EventType.DeathPlayer:
                     name = Resources.soundEventType4;
                     break;
 
-                case (UInt16)Sound.EventType.youEnemyHit:
+                case (UInt16)Sound.EventType.Shot:
                     name = Resources.soundEventType5;
                     break;
 
-                case (UInt16)Sound.EventType.Start:
+                case (UInt16)Sound.EventType.DamagedPlayer:
                     name = Resources.soundEventType6;
                     break;
 
-                case (UInt16)Sound.EventType.End:
+                case (UInt16)Sound.EventType.Countdown:
                     name = Resources.soundEventType7;
                     break;
 
-                case (UInt16)Sound.EventType.Revival:
+                case (UInt16)Sound.EventType.RoundStart:
                     name = Resources.soundEventType8;
                     break;
 
-                case (UInt16)Sound.EventType.friendlyFire:
+                case (UInt16)Sound.EventType.RoundFinish:
                     name = Resources.soundEventType9;
                     break;
 

@@ -5,7 +5,7 @@ using GALMEZO.Properties;
 using System.Windows.Controls;
 
 
-using GALMEZO.Core.Scripts.Team;
+using static GALMEZO.Core.Scripts.Team;
 
 namespace GALMEZO.Views.Controls.Converters
 {

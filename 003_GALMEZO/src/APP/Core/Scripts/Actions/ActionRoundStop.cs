@@ -66,7 +66,7 @@ namespace GALMEZO.Core.Scripts
 
                     if (name.Equals("paramSound") && loadedSerVersion < 1.1)
                     {
-                        var paramS = new ParameterEnum<Core.Sounds.Sound.EventType>(this, false) { paramValue = Core.Sounds.Sound.EventType.RoundFinish };
+                        var paramS = new ParameterEnum<Sounds.Sound.EventType>(this, false) { paramValue = Sounds.Sound.EventType.RoundFinish };
                         paramS.Read(parameter);
                         paramSoundNumber.paramValue = (ushort)paramS.paramValue + 1;
                     }

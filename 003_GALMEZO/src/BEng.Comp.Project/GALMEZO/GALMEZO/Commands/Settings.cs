@@ -120,7 +120,7 @@ namespace GALMEZO.Commands
         {
             public static readonly AppearanceCommand Instance = new AppearanceCommand();
 
-            protected AppearanceCommand() : base(Permission.SETTINGS_APPEARANCE, false) { }
+            protected AppearanceCommand() : base(Database.Permission.SETTINGS_APPEARANCE, false) { }
 
             override protected Task OnExecute(Object parameter)
             {
@@ -132,7 +132,7 @@ namespace GALMEZO.Commands
         {
             public static readonly ListingCommand Instance = new ListingCommand();
 
-            protected ListingCommand() : base(Permission.SETTINGS_LISTING, false) { }
+            protected ListingCommand() : base(Database.Permission.SETTINGS_LISTING, false) { }
 
             override protected Task OnExecute(Object parameter)
             {
@@ -144,7 +144,7 @@ namespace GALMEZO.Commands
         {
             public static readonly ScenariosResetCommand Instance = new ScenariosResetCommand();
 
-            protected ScenariosResetCommand() : base(Permission.SETTINGS_SCENARIOS_RESET, false) { }
+            protected ScenariosResetCommand() : base(Database.Permission.SETTINGS_SCENARIOS_RESET, false) { }
 
             override protected async Task OnExecute(Object parameter)
             {
@@ -152,7 +152,7 @@ namespace GALMEZO.Commands
                 {
                     var dialogResult = await QuestionDialogPage.ShowAndWaitAsync(Resources.action_ScenarioReset_QuestionTitle, Resources.action_ScenarioReset_Question);
 
-                    if (dialogResult.Result == (int)CoreDialogResult.Yes)
+                    if (dialogResult.Result == QuestionDialogPage.Answer.Yes)
                     {
                         foreach (var script in ConfigurationSettings.DefaultScripts)
                         {
@@ -194,7 +194,7 @@ namespace GALMEZO.Commands
         {
             public static readonly SoundsCommand Instance = new SoundsCommand();
 
-            protected SoundsCommand() : base(Permission.SETTINGS_SOUNDS, false) { }
+            protected SoundsCommand() : base(Database.Permission.SETTINGS_SOUNDS, false) { }
 
             override protected Task OnExecute(Object parameter)
             {
@@ -206,7 +206,7 @@ namespace GALMEZO.Commands
         {
             public static readonly SoundsLanguagePackConfigureCommand Instance = new SoundsLanguagePackConfigureCommand();
 
-            protected SoundsLanguagePackConfigureCommand() : base(Permission.SETTINGS_SOUNDS, false) { }
+            protected SoundsLanguagePackConfigureCommand() : base(Database.Permission.SETTINGS_SOUNDS, false) { }
 
             override protected async Task OnExecute(Object parameter)
             {
@@ -255,7 +255,7 @@ namespace GALMEZO.Commands
         {
             public static readonly DashboardsCommand Instance = new DashboardsCommand();
 
-            protected DashboardsCommand() : base(Permission.SETTINGS_DASHBOARDS, false) { }
+            protected DashboardsCommand() : base(Database.Permission.SETTINGS_DASHBOARDS, false) { }
 
             override protected Task OnExecute(Object parameter)
             {
@@ -270,7 +270,7 @@ namespace GALMEZO.Commands
             private ProgressDialogPage dialog;
             private string downloadedFile;
 
-            protected ApplicationUpdateCommand() : base(Permission.SETTINGS_APPLICATION_UPDATE, false) { }
+            protected ApplicationUpdateCommand() : base(Database.Permission.SETTINGS_APPLICATION_UPDATE, false) { }
 
             override protected async Task OnExecute(Object parameter)
             {
@@ -322,7 +322,7 @@ namespace GALMEZO.Commands
         {
             public static readonly DhcpSwitchCommand Instance = new DhcpSwitchCommand();
 
-            protected DhcpSwitchCommand() : base(Permission.SETTINGS_DHCP_ON_AND_OFF, false) { }
+            protected DhcpSwitchCommand() : base(Database.Permission.SETTINGS_DHCP_ON_AND_OFF, false) { }
 
             public override bool OnCanExecute(NetAdapter parameter)
             {
@@ -353,7 +353,7 @@ namespace GALMEZO.Commands
         {
             public static readonly DhcpEditCommand Instance = new DhcpEditCommand();
 
-            protected DhcpEditCommand() : base(Permission.SETTINGS_DHCP_EDIT, false) { }
+            protected DhcpEditCommand() : base(Database.Permission.SETTINGS_DHCP_EDIT, false) { }
 
             public override bool OnCanExecute(NetAdapter parameter)
             {
@@ -381,7 +381,7 @@ namespace GALMEZO.Commands
         {
             public static readonly RecoveryConfigRestoreCommand Instance = new RecoveryConfigRestoreCommand();
 
-            protected RecoveryConfigRestoreCommand() : base(Permission.SETTINGS_RECOVERY, false) { }
+            protected RecoveryConfigRestoreCommand() : base(Database.Permission.SETTINGS_RECOVERY, false) { }
 
             override protected async Task OnExecute(Object parameter)
             {
@@ -401,7 +401,7 @@ namespace GALMEZO.Commands
         {
             public static readonly RecoveryConfigExportCommand Instance = new RecoveryConfigExportCommand();
 
-            protected RecoveryConfigExportCommand() : base(Permission.SETTINGS_RECOVERY, false) { }
+            protected RecoveryConfigExportCommand() : base(Database.Permission.SETTINGS_RECOVERY, false) { }
 
             override protected async Task OnExecute(Object parameter)
             {
@@ -466,7 +466,7 @@ namespace GALMEZO.Commands
         {
             public static readonly RecoveryConfigImportCommand Instance = new RecoveryConfigImportCommand();
 
-            protected RecoveryConfigImportCommand() : base(Permission.SETTINGS_RECOVERY, false) { }
+            protected RecoveryConfigImportCommand() : base(Database.Permission.SETTINGS_RECOVERY, false) { }
 
             override protected async Task OnExecute(Object parameter)
             {
@@ -540,7 +540,7 @@ namespace GALMEZO.Commands
         {
             public static readonly RecoveryScenarioExportCommand Instance = new RecoveryScenarioExportCommand();
 
-            protected RecoveryScenarioExportCommand() : base(Permission.SETTINGS_RECOVERY, false) { }
+            protected RecoveryScenarioExportCommand() : base(Database.Permission.SETTINGS_RECOVERY, false) { }
 
             override protected async Task OnExecute(Object parameter)
             {
@@ -584,7 +584,7 @@ namespace GALMEZO.Commands
         {
             public static readonly RecoveryScenarioImportCommand Instance = new RecoveryScenarioImportCommand();
 
-            protected RecoveryScenarioImportCommand() : base(Permission.SETTINGS_RECOVERY, false) { }
+            protected RecoveryScenarioImportCommand() : base(Database.Permission.SETTINGS_RECOVERY, false) { }
 
             override protected async Task OnExecute(Object parameter)
             {
@@ -634,7 +634,7 @@ namespace GALMEZO.Commands
         {
             public static readonly RecoveryDatabaseExportCommand Instance = new RecoveryDatabaseExportCommand();
 
-            protected RecoveryDatabaseExportCommand() : base(Permission.SETTINGS_RECOVERY, false) { }
+            protected RecoveryDatabaseExportCommand() : base(Database.Permission.SETTINGS_RECOVERY, false) { }
 
             override protected async Task OnExecute(Object parameter)
             {
@@ -694,7 +694,7 @@ namespace GALMEZO.Commands
         {
             public static readonly RecoveryDatabaseImportCommand Instance = new RecoveryDatabaseImportCommand();
 
-            protected RecoveryDatabaseImportCommand() : base(Permission.SETTINGS_RECOVERY, false) { }
+            protected RecoveryDatabaseImportCommand() : base(Database.Permission.SETTINGS_RECOVERY, false) { }
 
             override protected async Task OnExecute(Object parameter)
             {

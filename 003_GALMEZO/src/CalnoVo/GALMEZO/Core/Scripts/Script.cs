@@ -18,11 +18,7 @@ using System.Windows.Threading;
 using System.Xml;
 using BaseExtentionLibrary;
 using BaseExtentionLibrary.Extentions;
-using GALMEZO.Core.Commands.EventsCommand;
-using GALMEZO.Core.Commands.EventsCommand.v1;
-using GALMEZO.Core.Commands.EventsCommand.v2;
-using GALMEZO.Core.Devices.UnityDevice.CommandExtensions;
-using GALMEZO.Core.Sounds.SoundsTTS;
+using static GALMEZO.Core.Commands.EventsCommand;
 
 namespace GALMEZO.Core.Scripts
 {

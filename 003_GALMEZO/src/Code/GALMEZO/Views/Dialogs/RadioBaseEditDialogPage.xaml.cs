@@ -8,7 +8,6 @@ using System.Windows;
 using System.Windows.Controls;
 using GALMEZO.Core;
 using GALMEZO.Database;
-using GALMEZO.Core.Audial;
 
 namespace GALMEZO.Views.Dialogs
 {

@@ -1,4 +1,4 @@
-using GALMEZO.Core.AUL;
+using static GALMEZO.Core.AUL;
 using GALMEZO.Core.Devices;
 using GALMEZO.Core.Scripts;
 using GALMEZO.Core.Sounds;

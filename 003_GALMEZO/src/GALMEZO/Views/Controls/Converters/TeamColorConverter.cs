@@ -3,7 +3,7 @@ using System.Windows.Data;
 using System.Globalization;
 using System.Windows.Media;
 
-using GALMEZO.Core.Scripts.Team;
+using static GALMEZO.Core.Scripts.Team;
 
 namespace GALMEZO.Views.Controls.Converters
 {

@@ -37,7 +37,7 @@ namespace GALMEZO.Commands
         public class AddCommand : PermissionedCommand<object>
         {
             protected AddCommand()
-                : base(Permission.SCENARIOS_CREATE_AND_EDIT_AND_REMOVE, false)
+                : base(Database.Permission.SCENARIOS_CREATE_AND_EDIT_AND_REMOVE, false)
             {
             }
 
@@ -70,7 +70,7 @@ namespace GALMEZO.Commands
         public class RemoveCommand : PermissionedCommand<Script>
         {
             protected RemoveCommand()
-                : base(Permission.SCENARIOS_CREATE_AND_EDIT_AND_REMOVE, false)
+                : base(Database.Permission.SCENARIOS_CREATE_AND_EDIT_AND_REMOVE, false)
             {
             }
 
@@ -89,7 +89,7 @@ namespace GALMEZO.Commands
                     }
 
                     var result = await QuestionDialogPage.ShowAndWaitAsync(Resources.script_RemoveTitle, Resources.script_RemoveConfirmation);
-                    if (result.Result == OperationResult.OK)
+                    if (result.Result == QuestionDialogPage.Answer.Yes)
                         ConfigurationSettings.RemoveScript(parameter);
                 }
                 catch
@@ -105,7 +105,7 @@ namespace GALMEZO.Commands
         public class EditCommand : PermissionedCommand<Script>
         {
             protected EditCommand()
-                : base(Permission.SCENARIOS_CREATE_AND_EDIT_AND_REMOVE, false)
+                : base(Database.Permission.SCENARIOS_CREATE_AND_EDIT_AND_REMOVE, false)
             {
             }
 
@@ -140,7 +140,7 @@ namespace GALMEZO.Commands
         public class TeamSettingsCommand : PermissionedCommand<Team>
         {
             protected TeamSettingsCommand()
-                : base(Permission.SCENARIOS_TEAM_SETTINGS, false)
+                : base(Database.Permission.SCENARIOS_TEAM_SETTINGS, false)
             {
             }
 
@@ -172,7 +172,7 @@ namespace GALMEZO.Commands
         public class GamebaseAddCommand : PermissionedCommand<Team>
         {
             protected GamebaseAddCommand()
-                : base(Permission.SCENARIOS_GAMEBASES_CREATE_AND_EDIT_AND_REMOVE, false)
+                : base(Database.Permission.SCENARIOS_GAMEBASES_CREATE_AND_EDIT_AND_REMOVE, false)
             {
             }
 
@@ -208,7 +208,7 @@ namespace GALMEZO.Commands
         public class GamebaseEditCommand : PermissionedCommand<AULInGame>
         {
             protected GamebaseEditCommand()
-                : base(Permission.SCENARIOS_GAMEBASES_CREATE_AND_EDIT_AND_REMOVE, false)
+                : base(Database.Permission.SCENARIOS_GAMEBASES_CREATE_AND_EDIT_AND_REMOVE, false)
             {
             }
 
@@ -240,7 +240,7 @@ namespace GALMEZO.Commands
         public class GamebaseRemoveCommand : PermissionedCommand<AULInGame>
         {
             protected GamebaseRemoveCommand()
-                : base(Permission.SCENARIOS_GAMEBASES_CREATE_AND_EDIT_AND_REMOVE, false)
+                : base(Database.Permission.SCENARIOS_GAMEBASES_CREATE_AND_EDIT_AND_REMOVE, false)
             {
             }
 
@@ -259,7 +259,7 @@ namespace GALMEZO.Commands
                     }
 
                     var result = await QuestionDialogPage.ShowAndWaitAsync(Properties.Resources.aulInGame_deleteTitle, Properties.Resources.aulInGame_deleteConfirmation);
-                    if (result.Result == OperationResult.OK)
+                    if (result.Result == QuestionDialogPage.Answer.Yes)
                     {
                         Script scr = parameter.Game;
                         parameter.MoveToTeam(null);
@@ -298,7 +298,7 @@ namespace GALMEZO.Commands
                     }
 
                     var result = await QuestionDialogPage.ShowAndWaitAsync(string.Empty, Properties.Resources.questionPrintStatistics);
-                    if (result.Result == OperationResult.OK)
+                    if (result.Result == QuestionDialogPage.Answer.Yes)
                     {
                         if (!System.IO.Directory.Exists(ConfigurationSettings.TmpDirectory))
                         {
@@ -356,7 +356,7 @@ namespace GALMEZO.Commands
         public class InfoCommand : PermissionedCommand<Script>
         {
             protected InfoCommand()
-                : base(Permission.SCENARIOS_CREATE_AND_EDIT_AND_REMOVE, false)
+                : base(Database.Permission.SCENARIOS_CREATE_AND_EDIT_AND_REMOVE, false)
             {
             }
 
@@ -390,7 +390,7 @@ namespace GALMEZO.Commands
         public class BackgroundMusicCommand : PermissionedCommand<Script>
         {
             protected BackgroundMusicCommand()
-                : base(Permission.SCENARIOS_CREATE_AND_EDIT_AND_REMOVE, false)
+                : base(Database.Permission.SCENARIOS_CREATE_AND_EDIT_AND_REMOVE, false)
             {
             }
 
@@ -425,7 +425,7 @@ namespace GALMEZO.Commands
         public class DynamicParamsCommand : PermissionedCommand<Script>
         {
             protected DynamicParamsCommand()
-                : base(Permission.SCENARIOS_CREATE_AND_EDIT_AND_REMOVE, false)
+                : base(Database.Permission.SCENARIOS_CREATE_AND_EDIT_AND_REMOVE, false)
             {
             }
 
@@ -460,7 +460,7 @@ namespace GALMEZO.Commands
         public class DynamycEditCommand : PermissionedCommand<AULInGame>
         {
             protected DynamycEditCommand()
-                : base(Permission.SCENARIOS_GAMEBASES_CREATE_AND_EDIT_AND_REMOVE, false)
+                : base(Database.Permission.SCENARIOS_GAMEBASES_CREATE_AND_EDIT_AND_REMOVE, false)
             {
             }
 
@@ -492,7 +492,7 @@ namespace GALMEZO.Commands
         public class GamebaseAddAutoCommand : PermissionedCommand<Team>
         {
             protected GamebaseAddAutoCommand()
-                : base(Permission.SCENARIOS_GAMEBASES_CREATE_AND_EDIT_AND_REMOVE, false)
+                : base(Database.Permission.SCENARIOS_GAMEBASES_CREATE_AND_EDIT_AND_REMOVE, false)
             {
             }
 
@@ -530,7 +530,7 @@ namespace GALMEZO.Commands
         public class SharingVKCommand : PermissionedCommand<Game>
         {
             protected SharingVKCommand()
-                : base(Permission.SETTINGS_SHARING, false)
+                : base(Database.Permission.SETTINGS_SHARING, false)
             {
             }
 
@@ -551,7 +551,7 @@ namespace GALMEZO.Commands
                     App.Instance.BlockedError = true;
 
                     var result = await SharingVKDialogPage.ShowAndWaitAsync("VK", Properties.Resources.sharing_Question);
-                    if (result.Result == OperationResult.OK)
+                    if (result.Result == QuestionDialogPage.Answer.Yes)
                     {
                         if (!System.IO.Directory.Exists(ConfigurationSettings.TmpDirectory))
                         {
@@ -567,11 +567,11 @@ namespace GALMEZO.Commands
                         api.Authorize(new VkNet.Model.ApiAuthParams()
                         {
                             ApplicationId = 0,
-                            Login = Settings.Default.Login,
-                            Password = Settings.Default.Pass,
+                            Login = Properties.Settings.Default.Login,
+                            Password = Properties.Settings.Default.Pass,
                             Settings = VkNet.Enums.Filters.Settings.All
                         });
-                        int groupId = Convert.ToInt32(Settings.Default.GroupId);
+                        int groupId = Convert.ToInt32(Properties.Settings.Default.GroupId);
                         VkNet.Model.UploadServerInfo serverPhoto = api.Photo.GetWallUploadServer();
                         VkNet.Model.UploadServerInfo serverDoc = api.Docs.GetWallUploadServer();
                         string file = str;
@@ -581,14 +581,14 @@ namespace GALMEZO.Commands
                         var photos = api.Photo.SaveWallPhoto(Encoding.ASCII.GetString(responsePhoto));
 
                         byte[] responseDoc = wc.UploadFile(serverDoc.UploadUrl, file);
-                        var docs = api.Docs.Save(Encoding.ASCII.GetString(responseDoc), Settings.Default.Attach, null);
+                        var docs = api.Docs.Save(Encoding.ASCII.GetString(responseDoc), Properties.Settings.Default.Attach, null);
 
                         var attachments = new List<VkNet.Model.Attachments.MediaAttachment>();
                         attachments.Add(photos[0]);
                         attachments.Add(docs[0].Instance);
                         api.Wall.Post(new VkNet.Model.RequestParams.WallPostParams()
                         {
-                            Message = Settings.Default.Comment,
+                            Message = Properties.Settings.Default.Comment,
                             Attachments = attachments,
                             OwnerId = -groupId
                         });
@@ -610,7 +610,7 @@ namespace GALMEZO.Commands
         public class SharingFacebookGameCommand : PermissionedCommand<Game>
         {
             protected SharingFacebookGameCommand()
-                : base(Permission.SETTINGS_SHARING, false)
+                : base(Database.Permission.SETTINGS_SHARING, false)
             {
             }
 
@@ -631,7 +631,7 @@ namespace GALMEZO.Commands
                     App.Instance.BlockedError = true;
 
                     var result = await SharingFBDialogPage.ShowAndWaitAsync("Facebook", Properties.Resources.sharing_Question);
-                    if (result.Result == OperationResult.OK)
+                    if (result.Result == QuestionDialogPage.Answer.Yes)
                     {
                         if (!System.IO.Directory.Exists(ConfigurationSettings.TmpDirectory))
                         {
@@ -658,8 +658,8 @@ namespace GALMEZO.Commands
                         var fb = new Facebook.FacebookClient();
                         var loginDialogUrl = fb.GetLoginUrl(loginParameters);
 
-                        string gId = Settings.Default.FBGroupId;
-                        string comment = Settings.Default.FBComment;
+                        string gId = Properties.Settings.Default.FBGroupId;
+                        string comment = Properties.Settings.Default.FBComment;
                         GALMEZO.Views.BrowserWindow browser = new GALMEZO.Views.BrowserWindow();
                         browser.browser.Navigate(loginDialogUrl);
                         if (browser.ShowDialog() == true)
