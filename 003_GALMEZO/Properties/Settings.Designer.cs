@@ -192,5 +192,42 @@ namespace GALMEZO.Properties {
                 this["FBComment"] = value;
             }
         }
+    
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://updates.example/GalmezoUpdater/Get")]
+        public string UpdateServerUrl {
+            get {
+                return ((string)(this["UpdateServerUrl"]));
+            }
+        }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://api.crashreports.example:446/exception/add?api=v2.1")]
+        public string CrashReportServerUrl {
+            get {
+                return ((string)(this["CrashReportServerUrl"]));
+            }
+        }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("smtp.yandex.ru")]
+        public string FeedbackSmtpHost {
+            get {
+                return ((string)(this["FeedbackSmtpHost"]));
+            }
+        }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("587")]
+        public int FeedbackSmtpPort {
+            get {
+                return ((int)(this["FeedbackSmtpPort"]));
+            }
+        }
     }
 }

@@ -173,7 +173,7 @@ namespace GALMEZO.Views
 
                     StatusText.Text = Properties.Resources.errorWindow_Progress_SendReport;
 
-                    var response = await new HttpClient().PostAsync("https://api.crashreports.example:446/exception/add?api=v2.1", content);
+                    var response = await new HttpClient().PostAsync(Properties.Settings.Default.CrashReportServerUrl, content);
                     response.EnsureSuccessStatusCode();
 
                     JObject result = JObject.Parse(Encoding.UTF8.GetString(await response.Content.ReadAsByteArrayAsync()));

@@ -513,7 +513,7 @@ namespace GALMEZO.Views.Pages
             protected async Task loadLastVersionInfo() {
                 try {
                     var command = IsAlphaEnabled ? "LastAlphaVersion" : IsBetaEnabled ? "LastBetaVersion" : "LastPublishedVersion";
-                    var client = WebRequest.Create( $"https://updates.example/GalmezoUpdater/Get?command={command}&api=v{ApiVersion}&version={CurrentVersion}" );
+                    var client = WebRequest.Create( $"{Properties.Settings.Default.UpdateServerUrl}?command={command}&api=v{ApiVersion}&version={CurrentVersion}" );
                     client.Headers.Add( "UniqueClientId", GlobalSettings.Instance.LicenceKey );
                     var response = await client.GetResponseAsync().ConfigureAwait( false );
                     var xmlResponse = XDocument.Parse( new StreamReader( response.GetResponseStream(), System.Text.Encoding.UTF8 ).ReadToEnd() ).Root;
@@ -521,7 +521,7 @@ namespace GALMEZO.Views.Pages
                                                    xmlResponse.Element( "Build" ).Value.ToInt32(), xmlResponse.Element( "Revision" ).Value.ToInt32() );
                     if ( AvailableVersion < version || ( AvailableVersion <= version && string.IsNullOrWhiteSpace( FilePath ) ) ) {
                         command = IsAlphaEnabled ? "LastAlphaVersionInfo" : IsBetaEnabled ? "LastBetaVersionInfo" : "LastPublishedVersionInfo";
-                        client = WebRequest.Create( $"https://updates.example/GalmezoUpdater/Get?command={command}&api=v{ApiVersion}&version={CurrentVersion}" );
+                        client = WebRequest.Create( $"{Properties.Settings.Default.UpdateServerUrl}?command={command}&api=v{ApiVersion}&version={CurrentVersion}" );
                         client.Headers.Add( "UniqueClientId", GlobalSettings.Instance.LicenceKey );
                         response = await client.GetResponseAsync().ConfigureAwait( false );
                         xmlResponse = XDocument.Parse( new StreamReader( response.GetResponseStream(), System.Text.Encoding.UTF8 ).ReadToEnd() ).Root;

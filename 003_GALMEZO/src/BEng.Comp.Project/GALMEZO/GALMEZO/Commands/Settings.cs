@@ -810,8 +810,8 @@ namespace GALMEZO.Commands
 
                     var smtp = new SmtpClient()
                     {
-                        Host = "smtp.yandex.ru",
-                        Port = 587,
+                        Host = Properties.Settings.Default.FeedbackSmtpHost,
+                        Port = Properties.Settings.Default.FeedbackSmtpPort,
                         EnableSsl = true,
                         Credentials = new NetworkCredential(fromAddress, "<SMTP_PASSWORD>")
                     };
