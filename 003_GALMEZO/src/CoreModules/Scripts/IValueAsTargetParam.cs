@@ -1,0 +1,7 @@
+namespace GALMEZO.Core.Scripts
+{
+    public interface IValueAsTargetParam
+    {
+        int Value { get; set; }
+    }
+}
