@@ -3,7 +3,7 @@ using System.Linq;
 
 namespace GALMEZO
 {
-    public class Ratings
+    public class Ratings : DocLibrary.IRatings<Rating>
     {
         private Database.Game game;
         public ObservableCollection<Rating> Items { get { return items; } }

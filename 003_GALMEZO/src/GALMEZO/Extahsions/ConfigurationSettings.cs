@@ -13,7 +13,6 @@ using System.IO.Compression;
 using System.Security.AccessControl;
 using System.Threading;
 using NAudio.Wave;
-using SoundLibrary.NAudioExtentions;
 using GALMEZO.Core.Sounds;
 using GALMEZO.Database;
 using GALMEZO.Views.Dialogs;

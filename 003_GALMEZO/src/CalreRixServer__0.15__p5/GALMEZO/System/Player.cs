@@ -9,7 +9,7 @@ using System.ComponentModel;
 
 namespace GALMEZO
 {
-    public class Rating : INotifyPropertyChanged
+    public class Rating : INotifyPropertyChanged, DocLibrary.IRating
     {
         Dictionary<RatingType, string> RatingTitle = new Dictionary<RatingType, string>
         {
