@@ -4,6 +4,7 @@ using GALMEZO.Properties;
 using DocLibrary;
 using MigraDocCore.DocumentObjectModel;
 using MigraDocCore.DocumentObjectModel.Tables;
+using MigraDocCore.DocumentObjectModel.MigraDoc.DocumentObjectModel.Shapes;
 using MigraDocCore.Rendering;
 using PdfSharpCore.Drawing;
 using PdfSharpCore.Pdf;
@@ -29,9 +30,8 @@ namespace GALMEZO.Print
         {
             try
             {
-                XPrivateFontCollection.Global.Add(
-                    new Uri("pack://application:,,,/"), "./Resources/#Roboto"
-                    );
+                PdfSharpCore.Fonts.GlobalFontSettings.FontResolver = new RobotoFontResolver();
+                ImageSource.ImageSourceImpl = new PdfSharpCore.Utils.ImageSharpImageSource<SixLabors.ImageSharp.PixelFormats.Rgba32>();
             }
             catch
             {
@@ -84,7 +84,7 @@ namespace GALMEZO.Print
                     GenerateRating();
                 }
 
-                PdfDocumentRenderer myDocumentRenderer = new PdfDocumentRenderer(true, PdfFontEmbedding.Default)
+                PdfDocumentRenderer myDocumentRenderer = new PdfDocumentRenderer(true)
                 {
                     Document = pdfDocument
                 };
@@ -187,12 +187,12 @@ namespace GALMEZO.Print
                 row.VerticalAlignment = VerticalAlignment.Center;
 
                 string pf = GlobalSettings.Instance.PrintLogo;
-                if (string.IsNullOrWhiteSpace(pf))
+                if (string.IsNullOrWhiteSpace(pf) || !File.Exists(pf))
                 {
                     //assembly is resource path
                     string fn = ConfigurationSettings.saveResourceToTmpFile("GALMEZO.Resources.print_logo_head.jpg");
                     MigraDocCore.DocumentObjectModel.Shapes.Image imgLogo =
-                        row.Cells[0].AddImage(fn);
+                        row.Cells[0].AddImage(ImageSource.FromFile(fn));
                     imgLogo.Width = row.Height;
                     imgLogo.Height = row.Height;
                 }
@@ -202,7 +202,7 @@ namespace GALMEZO.Print
                     {
                         //filePath
                         MigraDocCore.DocumentObjectModel.Shapes.Image imgLogo =
-                            row.Cells[0].AddImage(pf);
+                            row.Cells[0].AddImage(ImageSource.FromFile(pf));
                         imgLogo.Width = row.Height;
                         imgLogo.Height = row.Height;
                     }
@@ -276,7 +276,7 @@ namespace GALMEZO.Print
                     row.Cells[0].MergeRight = 1;
 
                     MigraDocCore.DocumentObjectModel.Shapes.Image imgLogo =
-                        row.Cells[0].AddImage(logo);
+                        row.Cells[0].AddImage(ImageSource.FromFile(logo));
 
                     imgLogo.Width = w * 2;
                     imgLogo.Height = row.Height;
@@ -571,7 +571,7 @@ namespace GALMEZO.Print
                 row.Cells[0].Format.Alignment = ParagraphAlignment.Center;
                 row.Cells[0].VerticalAlignment = VerticalAlignment.Center;
                 MigraDocCore.DocumentObjectModel.Shapes.Image imgDest =
-                   row.Cells[0].AddImage(r.GetFile);
+                   row.Cells[0].AddImage(ImageSource.FromFile(r.GetFile));
                 imgDest.Width = 100;
                 imgDest.Height = 100;
 
@@ -593,7 +593,7 @@ namespace GALMEZO.Print
                 row.Cells[3].Format.Alignment = ParagraphAlignment.Center;
                 row.Cells[3].VerticalAlignment = VerticalAlignment.Center;
                 MigraDocCore.DocumentObjectModel.Shapes.Image imgSleepy
-                   = row.Cells[3].AddImage(r.GetFile);
+                   = row.Cells[3].AddImage(ImageSource.FromFile(r.GetFile));
                 imgSleepy.Width = 100;
                 imgSleepy.Height = 100;
 
