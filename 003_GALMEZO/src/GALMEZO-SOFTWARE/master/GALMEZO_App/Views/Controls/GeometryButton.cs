@@ -26,7 +26,7 @@ namespace GALMEZO.Views.Controls
 
         public static readonly DependencyProperty SpaceProperty =
             DependencyProperty.Register("Space", typeof(double), typeof(GeometryButton),
-                                        new PropertyMetadata(null));
+                                        new PropertyMetadata(0d));
 
         [System.ComponentModel.Category("Galmezo")]
         [System.ComponentModel.DisplayName("Space")]
