@@ -51,7 +51,7 @@ namespace GALMEZO.Converters {
 					break;
 			}
 			if(parameter != null && parameter.Equals("U")) {
-				ret = CharacterCaseConverter.Converter.Convert(value, targetType, parameter, culture) as string;
+				ret = CharacterCaseConverter.Converter.Convert(ret, targetType, parameter, culture) as string;
 			}
 
 			return ret;

@@ -101,8 +101,8 @@ namespace GALMEZO.Views.Dialogs
                     this.NotifyPropertyChanged(PropertyChanged, "Rules");
                 }
             }
-            public int Health { get; protected set; }
-            public bool CanMakeDamage { get; protected set; }
+            public int Health { get; set; }
+            public bool CanMakeDamage { get; set; }
 
             public AulInGameSettingsViewModel(Core.Devices.AULInGame AULInGame)
             {

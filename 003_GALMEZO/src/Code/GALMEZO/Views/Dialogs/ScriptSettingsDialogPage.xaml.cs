@@ -137,7 +137,7 @@ namespace GALMEZO.Views.Dialogs
             public int GameMinutes
             {
                 get { return gameMinutes; }
-                protected set
+                set
                 {
                     gameMinutes = value;
                     if (!Initialization)
@@ -150,7 +150,7 @@ namespace GALMEZO.Views.Dialogs
             public int GameSeconds
             {
                 get { return gameSeconds; }
-                protected set
+                set
                 {
                     gameSeconds = value;
                     if (!Initialization)
@@ -161,7 +161,7 @@ namespace GALMEZO.Views.Dialogs
 
             void SetNewRoundTime(int minutes, int seconds) => Script.roundTime = new System.TimeSpan(0, minutes, seconds);
 
-            public int CountdownSeconds { get; protected set; }
+            public int CountdownSeconds { get; set; }
             public string Name { get; set; }
 
             readonly bool Initialization = true;
