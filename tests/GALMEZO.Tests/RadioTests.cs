@@ -1,6 +1,16 @@
 using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Runtime.Serialization;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
 using GALMEZO.Core;
 using GALMEZO.Core.Commands;
 using GALMEZO.Core.Devices;
@@ -11,76 +21,92 @@ using static GALMEZO.Core.Scripts.Team;
 namespace GALMEZO.Tests
 {
     /// <summary>
-    /// The frames the game flow sends to a game set and the events it reads back. A game set needs the program's
-    /// database and scenarios, as its first start leaves them in its data folder: under Mono the database model
-    /// does not load (shared/NOTES.md), so there these tests are skipped.
+    /// The radio jobs through the program's own Core, Script, GameSet, commands, Base and NetAdapter. The constructors
+    /// of Core, game sets and network cards read the database, whose model does not load under Mono (shared/NOTES.md):
+    /// Core is made by its statistics constructor, game sets and the network card without their constructors, with the
+    /// fields set that those constructors set and the jobs read. Core stays in the game state: when idle it lights the
+    /// game sets with the glow settings of the database. Test code reaches the program's ImmutableArrays by reflection:
+    /// under Mono the test host's System.Collections.Immutable is not the one the program binds to.
+    /// They set Core's instance and the game sets for the whole test run, so no other test runs beside them.
     /// </summary>
+    [CollectionDefinition(nameof(RadioTests), DisableParallelization = true)]
+    [Collection(nameof(RadioTests))]
     public class RadioTests
     {
-        public sealed class ProgramDataFactAttribute : FactAttribute
-        {
-            public ProgramDataFactAttribute()
-            {
-                if (Type.GetType("Mono.Runtime") != null)
-                {
-                    Skip = "needs the program's database, which does not load under Mono";
-                }
-            }
-        }
-
-        // no adapter: only its power is read (bits 5-6 of the command byte)
+        private const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
+        private static readonly Core.Core core = new Core.Core(true, null);
+        private static readonly GameSet[] gameSets = { gameSet(0), gameSet(1), gameSet(2), gameSet(3) };
         private static readonly Base radioBase = new Base(new byte[12], null, IPAddress.Loopback) { power = Base.Power.power_18dBm };
 
-        // a scenario without rules, its game sets prepared as at the start of a game
+        static RadioTests()
+        {
+            typeof(Core.Core).GetField("_instatnce", Fields).SetValue(null, core);
+            typeof(Core.Core).GetProperty(nameof(core.state)).GetSetMethod(true).Invoke(core, new object[] { Core.Core.SystemState.Game });
+            var allDevices = typeof(Device).GetField("_allDevices", Fields);
+            var create = allDevices.FieldType.Assembly.GetType("System.Collections.Immutable.ImmutableArray").GetMethods()
+                .First(m => m.Name == "Create" && m.GetParameters().Length == 1 && m.GetParameters()[0].ParameterType.IsArray);
+            allDevices.SetValue(null, create.MakeGenericMethod(typeof(Device)).Invoke(null, new object[] { gameSets.ToArray<Device>() }));
+        }
+
+        private static GameSet gameSet(byte id)
+        {
+            var g = (GameSet)FormatterServices.GetUninitializedObject(typeof(GameSet));
+            typeof(Device).GetProperty(nameof(g.ID)).GetSetMethod(true).Invoke(g, new object[] { id });
+            typeof(Device).GetField("statUpdatorLock", Fields).SetValue(g, new object());
+            typeof(Device).GetField("RunScriptTaskLocker", Fields).SetValue(g, new object());
+            typeof(Device).GetField("repeatTimes", Fields).SetValue(g, 1000);
+            typeof(GameSet).GetField("_teamByScript", Fields).SetValue(g, new ConcurrentDictionary<Script, Team>());
+            g.volume = 100;
+            g.power = 100;
+            g.brightness = 100;
+            g.isHandSensorEnabled = true;
+            return g;
+        }
+
+        private static IEnumerable<Base> bases() => (IEnumerable<Base>)typeof(Core.Core).GetProperty(nameof(core.bases)).GetValue(core);
+
+        // a scenario without rules, selected, its teams red, their game sets given player ids as at the start of a game
         private class Scenario : Script
         {
-            public GameSet Join(byte id)
+            public Scenario(params GameSet[][] teamsGameSets)
             {
                 core.selectedScript = this;
-                var gameSet = core.gameSets.First(g => g.ID == id);
-                moveDevice(gameSet, null, teams[0]);
+                var teams = ((IEnumerable<Team>)typeof(Script).GetProperty(nameof(this.teams)).GetValue(this)).ToList();
+                for (int t = 0; t < teamsGameSets.Length; t++)
+                {
+                    var s = teams[t].settings;
+                    s.color100 = s.colorDeath = s.colorDamaged = TeamColor.red;
+                    s.healthPoints = HealthPoints.hp10;
+                    s.timeBetweenShots = TimeBetweenShots.tbs0_50s;
+                    s.damageFromEnemyBack = Damage.d2;
+                    foreach (var g in teamsGameSets[t])
+                    {
+                        moveDevice(g, null, teams[t]);
+                    }
+                }
                 prepareGameSets();
-                return gameSet;
             }
         }
 
-        private static GameSet gameSetInGame(byte id)
+        private static async Task until(Func<bool> done)
         {
-            typeof(Core.Core).Assembly.GetType("GALMEZO.Database.DatabaseContext").GetMethod("Initialize").Invoke(null, new object[] { null });
-            var gameSet = new Scenario().Join(id);
-            gameSet.settings = new DeviceSettings
+            for (int i = 0; i < 300 && !done(); i++)
             {
-                color100 = TeamColor.red,
-                color100Frequency = TeamColorFrequency.tcfOff,
-                colorDeath = TeamColor.red,
-                colorDeathFrequency = TeamColorFrequency.tcf1_0s,
-                colorDamaged = TeamColor.red,
-                colorDamagedFrequency = TeamColorFrequency.tcf0_2s,
-                timeUnbreakable = TimeUnbreakable.tu0_7s,
-                timeBetweenShots = TimeBetweenShots.tbs0_50s,
-                healthPoints = HealthPoints.hp10,
-                timeRevival = TimeRevival.tr5,
-                timeShock = TimeShock.ts0_75s,
-                damageFromEnemyLeft = Damage.d1,
-                damageFromEnemyRight = Damage.d1,
-                damageFromEnemyBack = Damage.d2,
-                damageFromEnemyBlaster = Damage.d3,
-                isZoneUsed = true,
-                isFriendlyFireEnabled = false
-            };
-            gameSet.brightness = 100;
-            gameSet.isHandSensorEnabled = true;
-            return gameSet;
+                await Task.Delay(100);
+            }
+            Assert.True(done());
         }
 
-        [ProgramDataFact]
+        [Fact]
         public void GameFlowFramesForAGameSet()
         {
             // game set 1 (radio address 0x0D), player 0 of team 0; frame [address][length][command | 0x80 (answer) | power << 5][body]
-            var gameSet = gameSetInGame(0);
+            var gameSet = gameSets[0];
+            new Scenario(new[] { gameSet });
 
-            // red 100 % = 0x002A, frequency in the high nibble; unbreakable << 4 | between shots; HP << 6 | revival;
-            // player id; team; friendly fire; damage left/right/back/blaster nibbles; shock; flags
+            // red at 100 % = 0x002A with the frequency in the high nibble (alive off, dead 1 s, damaged 0.2 s) ×5, ×1, ×1;
+            // unbreakable << 4 | between shots; HP << 6 | revival; player id; team; friendly fire;
+            // damage left/right/back/blaster nibbles; shock; flags (zones used, hand sensor on)
             Assert.Equal(new byte[] { 0x0D, 0x18, 0xF4,
                 0x2A, 0x00, 0x2A, 0x00, 0x2A, 0x00, 0x2A, 0x00, 0x2A, 0x00, 0x2A, 0x50, 0x2A, 0x10,
                 0x71, 0x85, 0x00, 0x00, 0x00, 0x23, 0x11, 0x03, 0x00 },
@@ -93,31 +119,102 @@ namespace GALMEZO.Tests
                 new StopGameCommand(gameSet, TeamColor.red, TeamColorFrequency.tcf1_0s, 10).prepareBody(radioBase));
         }
 
-        [ProgramDataFact]
+        [Fact]
         public void EventsAnswerBecomesPlayerEvents()
         {
-            // game set 2 (radio address 0x13) plays as player 0; an event is player id | code << 6
-            var gameSet = gameSetInGame(1);
+            // game set 2 (radio address 0x13) plays as player 0, game set 3 as player 1; an event is player id | code << 6
+            var player = gameSets[1];
+            var rival = gameSets[2];
+            new Scenario(new[] { player }, new[] { rival });
 
-            // [length][status][count][first event id LE]: revival (own id, 1), hit in the back by player 5 (zone 2), shot (own id, 2)
-            new EventsCommand(gameSet).onAnswerReceived(radioBase, new byte[] { 7, (byte)CommandErrorCode.CANCELLED, 3, 0, 0, 0x40, 0x85, 0x80 });
-            Assert.Equal(10 - 2, gameSet.healthPoints);
-            Assert.Equal(1, gameSet.shoots);
-            Assert.Equal(GameSet.PlayerState.Normal, gameSet.playerState);
-            Assert.Same(radioBase, gameSet.radioBase);
+            // [length][status][count][first event id LE]: revival (own id, 1), hit in the back (zone 2) by player 1, shot (own id, 2)
+            new EventsCommand(player).onAnswerReceived(radioBase, new byte[] { 7, (byte)CommandErrorCode.CANCELLED, 3, 0, 0, 0x40, 0x81, 0x80 });
+            Assert.Equal(10 - 2, player.healthPoints);
+            Assert.Equal(1, player.shoots);
+            Assert.Equal(1, rival.hits);
+            Assert.Equal(GameSet.PlayerState.Normal, player.playerState);
+            Assert.Same(radioBase, player.radioBase);
 
-            // died (own id, 0)
-            new EventsCommand(gameSet).onAnswerReceived(radioBase, new byte[] { 5, (byte)CommandErrorCode.CANCELLED, 1, 3, 0, 0x00 });
-            Assert.Equal(1, gameSet.deathsCount);
-            Assert.Equal(0, gameSet.healthPoints);
-            Assert.Equal(GameSet.PlayerState.Death, gameSet.playerState);
+            // died (own id, 0): the rival that hit last makes the frag
+            new EventsCommand(player).onAnswerReceived(radioBase, new byte[] { 5, (byte)CommandErrorCode.CANCELLED, 1, 3, 0, 0x00 });
+            Assert.Equal(1, player.deathsCount);
+            Assert.Equal(0, player.healthPoints);
+            Assert.Equal(GameSet.PlayerState.Death, player.playerState);
+            Assert.Equal(1, rival.frags);
 
             // the next poll asks from event 4 on
-            Assert.Equal(new byte[] { 0x13, 0x03, 0xF5, 0x04, 0x00 }, new EventsCommand(gameSet).prepareBody(radioBase));
+            Assert.Equal(new byte[] { 0x13, 0x03, 0xF5, 0x04, 0x00 }, new EventsCommand(player).prepareBody(radioBase));
 
             // no answer: the game set's base is forgotten and the command goes to every radio base
-            new EventsCommand(gameSet).onAnswerReceived(radioBase, new byte[] { 0x00 });
-            Assert.Null(gameSet.radioBase);
+            new EventsCommand(player).onAnswerReceived(radioBase, new byte[] { 0x00 });
+            Assert.Null(player.radioBase);
+        }
+
+        [Fact]
+        public async Task StandInOnLoopbackIsFoundAndRunsAGame()
+        {
+            // the stand-in plays game set 4 (radio address 0x16), which reports two shots of its player
+            var gameSet = gameSets[3];
+            var exe = Path.Combine(Path.GetDirectoryName(typeof(RadioTests).Assembly.Location), "RadioBaseStandIn.exe");
+            var args = "127.0.0.1 --gamesets 4 --event 4:0x80,0x80";
+            var mono = Type.GetType("Mono.Runtime") != null;
+            var listening = new TaskCompletionSource<bool>();
+            var standIn = new Process { StartInfo = new ProcessStartInfo(mono ? "mono" : exe, mono ? $"\"{exe}\" {args}" : args) { UseShellExecute = false, RedirectStandardOutput = true } };
+            standIn.OutputDataReceived += (s, e) => listening.TrySetResult(e.Data != null);
+            standIn.Start();
+            standIn.BeginOutputReadLine();
+            Base found = null;
+            try
+            {
+                Assert.True(await Task.WhenAny(listening.Task, Task.Delay(30000)) == listening.Task && listening.Task.Result);
+
+                // a network card as Core.scanAdapters makes it, on the loopback, and the scan it broadcasts every 10 s
+                var adapter = (NetAdapter)FormatterServices.GetUninitializedObject(typeof(NetAdapter));
+                typeof(NetAdapter).GetField("_map", Fields).SetValue(adapter, new ConcurrentDictionary<int, TaskCompletionSource<NetAdapter.AnswerFromBase>>());
+                typeof(NetAdapter).GetField("_dGramIdLocker", Fields).SetValue(adapter, new object());
+                adapter.LocalIP = adapter.BroadcastIP = IPAddress.Loopback;
+                adapter.client = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
+                adapter.startReceiver();
+                await adapter.sendCommandAsync(0x01);
+
+                // Core.addBase records it, then reads its settings from the database (not under Mono)
+                await until(() => bases().Any());
+                found = Assert.Single(bases());
+                Assert.Equal(typeof(Base), found.GetType());
+                Assert.Equal("STANDIN00001", Encoding.ASCII.GetString(found.serialNumber));
+                Assert.Equal(IPAddress.Loopback, found.address);
+                Assert.Equal(new DateTime(2020, 1, 1), found.manufactureDate);
+
+                // switched on, as a new base is: the status thread finds the game set and loads the game program into it
+                found.IsEnabled = true;
+                core.startUpdateDevicesStatusThread();
+                await until(() => gameSet.isInGameMode && gameSet.RunProgress == 1);
+                Assert.Same(found, gameSet.radioBase);
+                Assert.Equal(80, gameSet.voltage);
+                Assert.NotNull(gameSet.soundInfo);
+
+                // a game: settings, start, the events poll, pause and resume, stop
+                new Scenario(new[] { gameSet });
+                await gameSet.writeGameSettingsAsync(CancellationToken.None);
+                await gameSet.startNewGameAsync(CancellationToken.None);
+                Assert.Equal(10, gameSet.healthPoints);
+                await until(() => gameSet.shoots == 2);
+                await core.PauseGameAsync();
+                Assert.True(core.IsGamePaused);
+                await core.ResumeGameAsync();
+                Assert.False(core.IsGamePaused);
+                await gameSet.stopGameAsync(TeamColor.red, TeamColorFrequency.tcfOff, 0);
+                Assert.Equal(2, gameSet.shoots);
+            }
+            finally
+            {
+                if (found != null)
+                {
+                    found.IsEnabled = false;
+                }
+                standIn.Kill();
+                standIn.WaitForExit();
+            }
         }
     }
 }
