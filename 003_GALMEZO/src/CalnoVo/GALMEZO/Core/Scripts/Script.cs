@@ -815,7 +815,7 @@ namespace GALMEZO.Core.Scripts
                 element.SetAttribute("timeToStartInSec", timeToStartInSec.ToString());
                 element.SetAttribute("roundTime", roundTime.TotalSeconds.ToString());
                 element.SetAttribute("teamsCount", teamsCount.ToString());
-                element.SetAttribute(nameof(Cost), Cost.ToString());
+                element.SetAttribute(nameof(Cost), Cost.ToString(System.Globalization.CultureInfo.InvariantCulture));
                 element.SetAttribute(nameof(Order), Order.ToString());
                 element.SetAttribute(nameof(Penalty), Penalty.ToString());
                 element.SetAttribute(nameof(IsPopularScenario), IsPopularScenario.ToString());

@@ -349,7 +349,6 @@ namespace GALMEZO.Core.Scripts
                     action.Read(actionElement);
                     actionList.Add(action);
                 }
-                addActions(actionList.ToArray());
 
                 //Clauses
                 clause = null;
