@@ -39,9 +39,7 @@ namespace GALMEZO.Tests
     public class ScriptTests
     {
         private static readonly object startLock = new object();
-        private static string _scriptsFolder;
-
-        private static string scriptsFolder => program == null ? null : _scriptsFolder;
+        private static string scriptsFolder;
 
         private static Core.Core program
         {
@@ -49,9 +47,9 @@ namespace GALMEZO.Tests
             {
                 lock (startLock)
                 {
-                    if (_scriptsFolder == null)
+                    if (scriptsFolder == null)
                     {
-                        var scriptsFolder = _scriptsFolder = Path.Combine(Path.GetTempPath(), "galmezo-scripts-" + Guid.NewGuid().ToString("N"));
+                        scriptsFolder = Path.Combine(Path.GetTempPath(), "galmezo-scripts-" + Guid.NewGuid().ToString("N"));
                         Directory.CreateDirectory(scriptsFolder);
                         ConfigurationSettings.ScriptsFolder = scriptsFolder;
                         foreach (var script in ConfigurationSettings.DefaultScripts)
@@ -69,19 +67,21 @@ namespace GALMEZO.Tests
 
         private static Script newScript()
         {
-            return program == null ? null : new Script();
+            var core = program;
+            return new Script();
         }
 
         [Fact]
         public void EachDefaultScenarioReadsAsAScenario()
         {
+            var scripts = program.scripts;
             Assert.Equal(25, ConfigurationSettings.DefaultScripts.Length);
 
             foreach (var file in ConfigurationSettings.DefaultScripts)
             {
                 var script = ConfigurationSettings.ScriptByFileName(Path.Combine(scriptsFolder, file));
 
-                Assert.Contains(script, program.scripts);
+                Assert.Contains(script, scripts);
                 Assert.False(script.IsCorrupted, file);
                 Assert.False(string.IsNullOrEmpty(script.nameen), file);
                 Assert.False(string.IsNullOrEmpty(script.nameru), file);
@@ -103,10 +103,11 @@ namespace GALMEZO.Tests
         [InlineData("part7", "Turret", 1)]
         public void AGameBaseFromTheTeamMenuJoinsTheTeam(string part, string name, int rules)
         {
+            var core = program;
             var file = Path.Combine(scriptsFolder, part + ".script");
             File.WriteAllBytes(file, ScriptLibrary.Properties.Resources.Tag_script);
             var script = ConfigurationSettings.LoadScript(file);
-            program.addScripts(script);
+            core.addScripts(script);
             var snippet = ScriptLibrary.Properties.Resources.ResourceManager.GetString(part);
             Assert.Equal(name, XElement.Parse(snippet).Attribute("Nameen").Value);
 
@@ -114,13 +115,19 @@ namespace GALMEZO.Tests
 
             var reloaded = ConfigurationSettings.ScriptByFileName(file);
             Assert.NotSame(script, reloaded);
-            Assert.Contains(reloaded, program.scripts);
-            Assert.False(reloaded.IsCorrupted);
-            var gameBase = Assert.Single(reloaded.teams[1].AULs);
-            Assert.Equal(name, gameBase.Nameen);
-            Assert.Same(reloaded.teams[1], gameBase.Team);
-            Assert.Equal(rules, gameBase.rules.events.Length);
-            Assert.All(gameBase.rules.events, e => Assert.Equal("AULInGameTarget", Assert.Single(e.actions).target.ToPath()));
+            Assert.Contains(reloaded, core.scripts);
+            ConfigurationSettings.SaveScript(reloaded);
+            var again = ConfigurationSettings.ReloadScript(reloaded);
+
+            foreach (var read in new[] { reloaded, again })
+            {
+                Assert.False(read.IsCorrupted);
+                var gameBase = Assert.Single(read.teams[1].AULs);
+                Assert.Equal(name, gameBase.Nameen);
+                Assert.Same(read.teams[1], gameBase.Team);
+                Assert.Equal(rules, gameBase.rules.events.Length);
+                Assert.All(gameBase.rules.events, e => Assert.Equal("AULInGameTarget", Assert.Single(e.actions).target.ToPath()));
+            }
         }
 
         [Theory]
@@ -285,6 +292,27 @@ namespace GALMEZO.Tests
             goals.set(3);
 
             Assert.True(SpinWait.SpinUntil(() => result.Value == 7, 5000));
+        }
+
+        [Fact]
+        public void AGameBaseDestroyedRunsTheScenarioRulesForIt()
+        {
+            var script = newScript();
+            var destroyed = script.createCounter("Destroyed");
+            var rule = new PlayerDestroyAulEventExecutor(script, script);
+            script.addEvents(rule);
+            new ActionCounterAddValue(rule).paramCounter.paramValue = destroyed;
+            ((ActionCounterAddValue)rule.actions[0]).paramValue.paramValue = 1;
+            var gameBase = new AULInGame(null, script) { rules = new AulInGameRules(), SettingsHealthPoints = 10 };
+            gameBase.MoveToTeam(script.teams[0]);
+            Thread.Sleep(20);
+
+            gameBase.MakeDamage(4, TimeUnbreakable.tu0_0s, null, new Dictionary<string, object>());
+            Thread.Sleep(20);
+            gameBase.MakeDamage(10, TimeUnbreakable.tu0_0s, null, new Dictionary<string, object>());
+
+            Assert.Equal(0u, gameBase.Health);
+            Assert.True(SpinWait.SpinUntil(() => destroyed.Value == 1, 5000));
         }
     }
 }

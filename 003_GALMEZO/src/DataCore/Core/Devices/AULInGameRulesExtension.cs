@@ -344,6 +344,7 @@ namespace GALMEZO.Core.Devices
             try
             {
                 player?.onPlayerCapturedGameBase();
+                aulInGame.Game.onPlayerDestroyAul(player, aulInGame);
 
                 await this.executeEvents<AULInGameDestroyedExecutor>(
                         new Dictionary<string, dynamic>

@@ -256,6 +256,7 @@ namespace GALMEZO.Core.Devices
                 if (playerId >= 56) return;
                 
                 var player = Game.gameSets.FirstOrDefault(g => g.currentPlayerId == playerId);
+                Game.onPlayerHitAul(player, this);
 
                 if (Team.teamNumber == teamId)
                     rules.onDamagedByTeamMate(this, player);
