@@ -12,25 +12,8 @@ using GALMEZO.Core.Scripts;
 using Xunit;
 using static GALMEZO.Core.Scripts.Team;
 
-namespace System.Runtime.CompilerServices
-{
-    [AttributeUsage(AttributeTargets.Method)]
-    internal sealed class ModuleInitializerAttribute : Attribute { }
-}
-
 namespace GALMEZO.Tests
 {
-    /// <summary>
-    /// Under Mono the test host has its own System.Collections.Immutable loaded already; an assembly that resolves the
-    /// name before this one has loaded the package's copy gets the host's, and then its ImmutableArray members are
-    /// "not found" from here. Loading the package's copy first gives the program and the tests the same one.
-    /// </summary>
-    internal static class ImmutableFirst
-    {
-        [System.Runtime.CompilerServices.ModuleInitializer]
-        internal static void Load() => typeof(ImmutableArray<int>).ToString();
-    }
-
     /// <summary>
     /// Scenarios through the program's own Core, ConfigurationSettings, Script and rules engine. The game sets come
     /// from the database, whose model does not load under Mono (shared/NOTES.md): there Core is started knowing no
@@ -301,8 +284,9 @@ namespace GALMEZO.Tests
             var destroyed = script.createCounter("Destroyed");
             var rule = new PlayerDestroyAulEventExecutor(script, script);
             script.addEvents(rule);
-            new ActionCounterAddValue(rule).paramCounter.paramValue = destroyed;
-            ((ActionCounterAddValue)rule.actions[0]).paramValue.paramValue = 1;
+            var count = new ActionCounterAddValue(rule);
+            count.paramCounter.paramValue = destroyed;
+            count.paramValue.paramValue = 1;
             var gameBase = new AULInGame(null, script) { rules = new AulInGameRules(), SettingsHealthPoints = 10 };
             gameBase.MoveToTeam(script.teams[0]);
             Thread.Sleep(20);
