@@ -93,6 +93,7 @@ namespace GALMEZO
             try
             {
                 this.IsEditing = false;
+                filesBeforeEditing.Clear();
                 ConfigurationSettings.Load(SoundList);
                 this.NotifyPropertyChanged(PropertyChanged, new string[] { "CommonDuration", "AvailableLength" });
             }

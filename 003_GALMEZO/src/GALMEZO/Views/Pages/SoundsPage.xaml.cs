@@ -8,6 +8,7 @@ using Xceed.Wpf.Toolkit;
 using Microsoft.Win32;
 
 using GALMEZO.Core.Sounds;
+using GALMEZO.Views.Dialogs;
 
 using BaseExtentionLibrary;
 
@@ -130,6 +131,20 @@ namespace GALMEZO
                 if (selectedIndex >= CurrentSoundList.SoundList.Count)
                     selectedIndex = CurrentSoundList.SoundList.Count - 1;
                 this.selectedIndex = selectedIndex;
+            }
+            catch
+            {
+                xLog.LogMethod(this); throw;
+            }
+        }
+
+        private async void SelectSound_Click(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                var sound = (sender as FrameworkElement)?.DataContext as Sound ?? selectedSound;
+                if (sound != null)
+                    await new SelectSoundDialogPage(sound).ShowAndWaitAsync();
             }
             catch
             {

@@ -282,7 +282,7 @@ namespace GALMEZO.Core.Sounds
                 {
                     // Sound info
                     var soundBytes = File.ReadAllBytes(sound.FileInfo.FullName);
-                    var applicableLength = SectorLength - soundBytes.Length % SectorLength;
+                    var applicableLength = (SectorLength - soundBytes.Length % SectorLength) % SectorLength;
 
                     soundInfosRaw = soundInfosRaw.Concat(soundBytes).Concat(new Byte[applicableLength]).ToArray();
 
