@@ -8,7 +8,6 @@ using Xceed.Wpf.Toolkit;
 using Microsoft.Win32;
 
 using GALMEZO.Core.Sounds;
-using GALMEZO.Views.Dialogs;
 
 using BaseExtentionLibrary;
 
@@ -131,20 +130,6 @@ namespace GALMEZO
                 if (selectedIndex >= CurrentSoundList.SoundList.Count)
                     selectedIndex = CurrentSoundList.SoundList.Count - 1;
                 this.selectedIndex = selectedIndex;
-            }
-            catch
-            {
-                xLog.LogMethod(this); throw;
-            }
-        }
-
-        private async void SelectSound_Click(object sender, RoutedEventArgs e)
-        {
-            try
-            {
-                var sound = (sender as FrameworkElement)?.DataContext as Sound ?? selectedSound;
-                if (sound != null)
-                    await new SelectSoundDialogPage(sound).ShowAndWaitAsync();
             }
             catch
             {
