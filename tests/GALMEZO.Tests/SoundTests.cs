@@ -95,10 +95,9 @@ namespace GALMEZO.Tests
             var list = new SoundList { sound(Sound.EventType.DeathPlayer, 14, 0x80) };
             Assert.Throws<InvalidOperationException>(() => list.Add(sound(Sound.EventType.DeathPlayer, 14, 0x80)));
             Assert.Single(list);
-            Assert.DoesNotContain(Sound.EventType.DeathPlayer, list.AvailableEventTypes);
 
+            // the event is free again once its sound is removed
             list.RemoveAt(0);
-            Assert.Contains(Sound.EventType.DeathPlayer, list.AvailableEventTypes);
             list.Add(sound(Sound.EventType.DeathPlayer, 14, 0x80));
 
             while (list.Count < 61)
@@ -120,15 +119,19 @@ namespace GALMEZO.Tests
         [Fact]
         public void ListSavedAndLoadedIsTheSameList()
         {
-            // Core's constructor reads the scenarios and the game sets from the database, which does not load under
-            // Mono (shared/NOTES.md): an empty Core stands in its place, so the list is kept as the game bases' list
+            // the list is kept as the game bases' list (not Core's game-set list). Core's constructor reads the scenarios
+            // and the game sets from the database, which does not load under Mono (shared/NOTES.md): while there is no
+            // Core, an empty one stands in its place
             var instance = typeof(Core.Core).GetField("_instatnce", BindingFlags.NonPublic | BindingFlags.Static);
             var core = instance.GetValue(null);
             var soundsFolder = ConfigurationSettings.SoundsFolder;
             var soundsFile = ConfigurationSettings.SoundsForGameBaseFile;
             try
             {
-                instance.SetValue(null, FormatterServices.GetUninitializedObject(typeof(Core.Core)));
+                if (core == null)
+                {
+                    instance.SetValue(null, FormatterServices.GetUninitializedObject(typeof(Core.Core)));
+                }
                 ConfigurationSettings.SoundsFolder = folder;
                 ConfigurationSettings.SoundsForGameBaseFile = Path.Combine(folder, "GameBase.sounds");
 
@@ -158,8 +161,8 @@ namespace GALMEZO.Tests
                     Assert.Equal(".sound", loaded[i].FileInfo.Extension);
                     Assert.Equal(data[i], File.ReadAllBytes(loaded[i].FileInfo.FullName));
                 }
-                Assert.DoesNotContain(Sound.EventType.Countdown, loaded.AvailableEventTypes);
-                Assert.Contains(Sound.EventType.Custom, loaded.AvailableEventTypes);
+                Assert.Throws<InvalidOperationException>(() => loaded.Add(sound(Sound.EventType.Countdown, 14, 0x90)));
+                loaded.Add(sound(Sound.EventType.Custom, 14, 0x93));
             }
             finally
             {
