@@ -76,6 +76,17 @@ namespace GALMEZO.Tests
             }
         }
 
+        [Fact]
+        public void ARoundTimeSetOnALoadedScenarioIsSavedToItsFile()
+        {
+            var file = Path.Combine(scriptsFolder, ConfigurationSettings.DefaultScripts[0]);
+            var script = program.scripts.Single(s => s == ConfigurationSettings.ScriptByFileName(file));
+
+            script.roundTime = new TimeSpan(0, 7, 30);
+
+            Assert.Equal("450", XDocument.Load(file).Root.Attribute("roundTime").Value);
+        }
+
         [Theory]
         [InlineData("part1", "Energizer 1", 1)]
         [InlineData("part2", "Energizer 2", 1)]

@@ -1004,6 +1004,7 @@ namespace GALMEZO.Core.Scripts
                 }
                 foreach(Team t in teams)
                     t.Name = locale == "ru" ? t.Nameru : t.Nameen;
+                state = ScriptState.ssIdle;
             }
             catch(Exception exc)
             {
