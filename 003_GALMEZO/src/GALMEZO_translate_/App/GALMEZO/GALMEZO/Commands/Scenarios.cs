@@ -558,7 +558,7 @@ namespace GALMEZO.Commands
                             System.IO.Directory.CreateDirectory(ConfigurationSettings.TmpDirectory);
                         }
 
-                        string str = System.IO.Path.Combine(ConfigurationSettings.TempFolder, "export.pdf");
+                        string str = ConfigurationSettings.generateFileName("export.pdf");
                         string path = str.Replace("pdf", "png");
                         new PrintScript(parameter).Print(str);
 
@@ -638,7 +638,7 @@ namespace GALMEZO.Commands
                             System.IO.Directory.CreateDirectory(ConfigurationSettings.TmpDirectory);
                         }
 
-                        string str = System.IO.Path.Combine(ConfigurationSettings.TempFolder, "export.pdf");
+                        string str = ConfigurationSettings.generateFileName("export.pdf");
                         string path = str.Replace("pdf", "png");
                         new PrintScript(parameter).Print(str);
 
