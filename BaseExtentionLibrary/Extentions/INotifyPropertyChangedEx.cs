@@ -8,6 +8,8 @@ namespace BaseExtentionLibrary.Extentions
         {
             if (handler == null)
                 return;
+            if (propertyNames.Length == 0)
+                handler(sender, new PropertyChangedEventArgs(string.Empty));
             foreach (var propertyName in propertyNames)
                 handler(sender, new PropertyChangedEventArgs(propertyName));
         }
