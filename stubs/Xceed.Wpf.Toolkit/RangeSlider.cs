@@ -73,6 +73,9 @@ namespace Xceed.Wpf.Toolkit
 
             lowerSlider = GetTemplateChild("PART_LowerSlider") as Slider;
             higherSlider = GetTemplateChild("PART_HigherSlider") as Slider;
+            // the parts' own templates now, so a derived control can find their thumbs in its OnApplyTemplate
+            lowerSlider?.ApplyTemplate();
+            higherSlider?.ApplyTemplate();
 
             if (lowerSlider != null)
             {

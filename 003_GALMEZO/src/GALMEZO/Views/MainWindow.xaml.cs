@@ -170,6 +170,10 @@ namespace GALMEZO.Views
 			}
 		}
 
+		private void MaximizeButton_Click(object sender, RoutedEventArgs e) => WindowState = WindowState.Maximized;
+
+		private void NormalizeButton_Click(object sender, RoutedEventArgs e) => WindowState = WindowState.Normal;
+
 		private void MenuItem_Checked(object sender, RoutedEventArgs e)
 		{
 			try
