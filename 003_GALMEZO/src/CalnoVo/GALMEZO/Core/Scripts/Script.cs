@@ -815,7 +815,7 @@ namespace GALMEZO.Core.Scripts
                 element.SetAttribute("timeToStartInSec", timeToStartInSec.ToString());
                 element.SetAttribute("roundTime", roundTime.TotalSeconds.ToString());
                 element.SetAttribute("teamsCount", teamsCount.ToString());
-                element.SetAttribute(nameof(Cost), Cost.ToString());
+                element.SetAttribute(nameof(Cost), Cost.ToString(System.Globalization.CultureInfo.InvariantCulture));
                 element.SetAttribute(nameof(Order), Order.ToString());
                 element.SetAttribute(nameof(Penalty), Penalty.ToString());
                 element.SetAttribute(nameof(IsPopularScenario), IsPopularScenario.ToString());
@@ -1004,6 +1004,7 @@ namespace GALMEZO.Core.Scripts
                 }
                 foreach(Team t in teams)
                     t.Name = locale == "ru" ? t.Nameru : t.Nameen;
+                state = ScriptState.ssIdle;
             }
             catch(Exception exc)
             {
