@@ -27,25 +27,43 @@ namespace GALMEZO.Tests
     /// fields set that those constructors set and the jobs read. Core stays in the game state: when idle it lights the
     /// game sets with the glow settings of the database. Test code reaches the program's ImmutableArrays by reflection:
     /// under Mono the test host's System.Collections.Immutable is not the one the program binds to.
-    /// They set Core's instance and the game sets for the whole test run, so no other test runs beside them.
+    /// While they run they are Core's instance and game sets, so no other test runs beside them; the network card's
+    /// scan leaves the database's transaction lock taken (Core.addBase fails in the database), so it is renewed after.
     /// </summary>
     [CollectionDefinition(nameof(RadioTests), DisableParallelization = true)]
     [Collection(nameof(RadioTests))]
-    public class RadioTests
+    public class RadioTests : IDisposable
     {
         private const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
+        private static readonly FieldInfo instance = typeof(Core.Core).GetField("_instatnce", Fields);
+        private static readonly FieldInfo allDevices = typeof(Device).GetField("_allDevices", Fields);
+        private static readonly FieldInfo transactionLock = typeof(Core.Core).Assembly.GetType("GALMEZO.Database.DatabaseContext").GetField("transactionSemaphore", Fields);
         private static readonly Core.Core core = new Core.Core(true, null);
         private static readonly GameSet[] gameSets = { gameSet(0), gameSet(1), gameSet(2), gameSet(3) };
+        private static readonly object devices = allDevices.FieldType.Assembly.GetType("System.Collections.Immutable.ImmutableArray").GetMethods()
+            .First(m => m.Name == "Create" && m.GetParameters().Length == 1 && m.GetParameters()[0].ParameterType.IsArray)
+            .MakeGenericMethod(typeof(Device)).Invoke(null, new object[] { gameSets.ToArray<Device>() });
         private static readonly Base radioBase = new Base(new byte[12], null, IPAddress.Loopback) { power = Base.Power.power_18dBm };
+
+        private readonly object programCore = instance.GetValue(null);
+        private readonly object programDevices = allDevices.GetValue(null);
 
         static RadioTests()
         {
-            typeof(Core.Core).GetField("_instatnce", Fields).SetValue(null, core);
             typeof(Core.Core).GetProperty(nameof(core.state)).GetSetMethod(true).Invoke(core, new object[] { Core.Core.SystemState.Game });
-            var allDevices = typeof(Device).GetField("_allDevices", Fields);
-            var create = allDevices.FieldType.Assembly.GetType("System.Collections.Immutable.ImmutableArray").GetMethods()
-                .First(m => m.Name == "Create" && m.GetParameters().Length == 1 && m.GetParameters()[0].ParameterType.IsArray);
-            allDevices.SetValue(null, create.MakeGenericMethod(typeof(Device)).Invoke(null, new object[] { gameSets.ToArray<Device>() }));
+        }
+
+        public RadioTests()
+        {
+            instance.SetValue(null, core);
+            allDevices.SetValue(null, devices);
+        }
+
+        public void Dispose()
+        {
+            instance.SetValue(null, programCore);
+            allDevices.SetValue(null, programDevices);
+            transactionLock.SetValue(null, new SemaphoreSlim(1));
         }
 
         private static GameSet gameSet(byte id)
@@ -210,7 +228,9 @@ namespace GALMEZO.Tests
             {
                 if (found != null)
                 {
+                    // the status thread stops polling; its last commands are answered before the stand-in goes
                     found.IsEnabled = false;
+                    await Task.Delay(1000);
                 }
                 standIn.Kill();
                 standIn.WaitForExit();
