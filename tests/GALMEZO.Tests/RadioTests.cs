@@ -74,8 +74,6 @@ namespace GALMEZO.Tests
             typeof(Device).GetField("RunScriptTaskLocker", Fields).SetValue(g, new object());
             typeof(Device).GetField("repeatTimes", Fields).SetValue(g, 1000);
             typeof(GameSet).GetField("_teamByScript", Fields).SetValue(g, new ConcurrentDictionary<Script, Team>());
-            g.volume = 100;
-            g.power = 100;
             g.brightness = 100;
             g.isHandSensorEnabled = true;
             return g;
