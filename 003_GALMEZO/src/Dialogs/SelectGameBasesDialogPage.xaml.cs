@@ -54,23 +54,5 @@ namespace GALMEZO.Views.Dialogs
         {
             Close();
         }
-
-        private void CheckAll_Click(object sender, RoutedEventArgs e)
-        {
-            SetCheckStateToAll(true);
-        }
-
-        private void UncheckAll_Click(object sender, RoutedEventArgs e)
-        {
-            SetCheckStateToAll(false);
-        }
-
-        private void SetCheckStateToAll(bool isChecked)
-        {
-            foreach (var g in GameBaseWrappers)
-            {
-                g.IsChecked = isChecked;
-            }
-        }
     }
 }

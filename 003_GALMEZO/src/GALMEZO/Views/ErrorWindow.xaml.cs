@@ -316,9 +316,13 @@ namespace GALMEZO.Views
         
         private void ButtonRestoreFromBackup_Click(object sender, RoutedEventArgs e)
         {
-            var backup = cbBackups.SelectedItem as RegularDatabaseBackupItem;
+            RestoreFromBackup(this, cbBackups.SelectedItem as RegularDatabaseBackupItem);
+        }
+
+        internal static bool RestoreFromBackup(Window owner, RegularDatabaseBackupItem backup)
+        {
             if (backup == null)
-                return;
+                return false;
 
             string title, message, additionalMessage;
 
@@ -335,15 +339,16 @@ namespace GALMEZO.Views
                 additionalMessage = Properties.Resources.ScenariosOverwrittenMessage;
             }
             else
-                return;
+                return false;
 
             var result = new DbRestoreConfirmationWindow(title, message, additionalMessage)
-            { Owner = this }.ShowDialog();
+            { Owner = owner }.ShowDialog();
 
             if (result == true)
             {
                 RegularDatabaseBackup.Instance.Restore(backup);
             }
+            return result == true;
         }
     }
 }

@@ -32,35 +32,8 @@ namespace GALMEZO.Views
 
         private void ButtonRestoreFromBackup_Click(object sender, RoutedEventArgs e)
         {
-            var backup = cbBackups.SelectedItem as RegularDatabaseBackupItem;
-            if (backup == null)
-                return;
-
-            string title, message, additionalMessage;
-
-            if (backup.Type == RegularDatabaseBackupItemType.Database)
-            {
-                title = Properties.Resources.DatabaseRestoreTitle;
-                message = Properties.Resources.DatabaseRestoreMessage;
-                additionalMessage = Properties.Resources.DatabaseOverwrittenMessage;
-            }
-            else if (backup.Type == RegularDatabaseBackupItemType.Scenarios)
-            {
-                title = Properties.Resources.ScenariosRestoreTitle;
-                message = Properties.Resources.ScenariosRestoreMessage;
-                additionalMessage = Properties.Resources.ScenariosOverwrittenMessage;
-            }
-            else
-                return;
-
-            var result = new DbRestoreConfirmationWindow(title, message, additionalMessage)
-            { Owner = this }.ShowDialog();
-
-            if (result == true)
-            {
-                RegularDatabaseBackup.Instance.Restore(backup);
+            if (ErrorWindow.RestoreFromBackup(this, cbBackups.SelectedItem as RegularDatabaseBackupItem))
                 DialogResult = true;
-            }
         }
 
         private void ButtonClose_Click(object sender, RoutedEventArgs e)
