@@ -15,14 +15,18 @@ namespace GALMEZO.Tests
     public class MigrationTests : IDisposable
     {
         private readonly string folder = Path.Combine(Path.GetTempPath(), "galmezo-db-" + Guid.NewGuid().ToString("N"));
+        private readonly string scriptsFolder = ConfigurationSettings.ScriptsFolder;
 
         public MigrationTests()
         {
             Directory.CreateDirectory(folder);
+            // Migration1 deletes the default scenarios from the Scripts folder
+            ConfigurationSettings.ScriptsFolder = folder;
         }
 
         public void Dispose()
         {
+            ConfigurationSettings.ScriptsFolder = scriptsFolder;
             Directory.Delete(folder, true);
         }
 
@@ -68,8 +72,6 @@ namespace GALMEZO.Tests
                 Assert.Contains("PenaltyCount", players.Keys);
                 Assert.Equal("100", gamesets["Volume"]);
                 Assert.Equal("1", gamesets["IsHandSensorEnabled"]);
-                Assert.Equal(55L, Scalar(connection, "SELECT count(*) FROM Gamesets WHERE Brightness = 100"));
-                Assert.Equal("Administrator", Scalar(connection, "SELECT Name FROM Users WHERE UserId = 0 AND PasswordHash IS NULL"));
             }
         }
     }

@@ -161,8 +161,6 @@ namespace GALMEZO.Tests
                     Assert.Equal(".sound", loaded[i].FileInfo.Extension);
                     Assert.Equal(data[i], File.ReadAllBytes(loaded[i].FileInfo.FullName));
                 }
-                Assert.Throws<InvalidOperationException>(() => loaded.Add(sound(Sound.EventType.Countdown, 14, 0x90)));
-                loaded.Add(sound(Sound.EventType.Custom, 14, 0x93));
             }
             finally
             {

@@ -187,7 +187,7 @@ namespace GALMEZO.Print
                 row.VerticalAlignment = VerticalAlignment.Center;
 
                 string pf = GlobalSettings.Instance.PrintLogo;
-                if (string.IsNullOrWhiteSpace(pf) || !File.Exists(pf))
+                if (string.IsNullOrWhiteSpace(pf))
                 {
                     //assembly is resource path
                     string fn = ConfigurationSettings.saveResourceToTmpFile("GALMEZO.Resources.print_logo_head.jpg");
