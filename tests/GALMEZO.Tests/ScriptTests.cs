@@ -55,6 +55,15 @@ namespace GALMEZO.Tests
         }
 
         [Fact]
+        public void CancellingANewScenarioReloadsNothingAndAddsNothing()
+        {
+            var script = newScript();
+
+            Assert.Same(script, ConfigurationSettings.ReloadScript(script));
+            Assert.DoesNotContain(script, program.scripts);
+        }
+
+        [Fact]
         public void EachDefaultScenarioReadsAsAScenario()
         {
             var scripts = program.scripts;

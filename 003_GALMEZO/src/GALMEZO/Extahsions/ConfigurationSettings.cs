@@ -127,6 +127,8 @@ namespace GALMEZO
 
         public static Script ReloadScript(this Script oldScript)
         {
+            if (!scripts.ContainsKey(oldScript))
+                return oldScript;
             var script = LoadScript(scripts[oldScript]);
             scripts.Remove(oldScript);
             Core.Core.Instance.replaceScript(oldScript, script);
