@@ -264,6 +264,7 @@ namespace GALMEZO.Commands
                         Script scr = parameter.Game;
                         parameter.MoveToTeam(null);
                         ConfigurationSettings.SaveScript(scr,"");
+                        ConfigurationSettings.ReloadScript(scr);
                     }
                 }
                 catch
