@@ -155,7 +155,7 @@ namespace GALMEZO.Core.Devices
                     Player.Name = playerName;
                     Player.Rating = rating;
                     Player.Shoots = shoots;
-                    Player.Team = team.teamInfo;
+                    Player.Team = team?.teamInfo ?? Player.Team;
                     Player.Penalty = penalty;
                     Player.PenaltyCount = penaltyCount;
                 });
@@ -236,7 +236,7 @@ namespace GALMEZO.Core.Devices
 						SerialNumber = "0",
 						GamesetId = newGameSet.ID, 
 						PreviousPlayer = Player,
-						Team = team.teamInfo,
+						Team = destinationTeam.teamInfo,
 						Name = playerName
 					};
 					await Database.DatabaseContext.BeginTransactionAndSaveAsync(db =>

@@ -27,8 +27,7 @@ namespace GALMEZO.Tests
     /// fields set that those constructors set and the jobs read. Core stays in the game state: when idle it lights the
     /// game sets with the glow settings of the database. Test code reaches the program's ImmutableArrays by reflection:
     /// under Mono the test host's System.Collections.Immutable is not the one the program binds to.
-    /// While they run they are Core's instance and game sets, so no other test runs beside them; the network card's
-    /// scan leaves the database's transaction lock taken (Core.addBase fails in the database), so it is renewed after.
+    /// While they run they are Core's instance and game sets, so no other test runs beside them.
     /// </summary>
     [CollectionDefinition(nameof(RadioTests), DisableParallelization = true)]
     [Collection(nameof(RadioTests))]
@@ -37,7 +36,6 @@ namespace GALMEZO.Tests
         private const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
         private static readonly FieldInfo instance = typeof(Core.Core).GetField("_instatnce", Fields);
         private static readonly FieldInfo allDevices = typeof(Device).GetField("_allDevices", Fields);
-        private static readonly FieldInfo transactionLock = typeof(Core.Core).Assembly.GetType("GALMEZO.Database.DatabaseContext").GetField("transactionSemaphore", Fields);
         private static readonly Core.Core core = new Core.Core(true, null);
         private static readonly GameSet[] gameSets = { gameSet(0), gameSet(1), gameSet(2), gameSet(3) };
         private static readonly object devices = allDevices.FieldType.Assembly.GetType("System.Collections.Immutable.ImmutableArray").GetMethods()
@@ -63,7 +61,6 @@ namespace GALMEZO.Tests
         {
             instance.SetValue(null, programCore);
             allDevices.SetValue(null, programDevices);
-            transactionLock.SetValue(null, new SemaphoreSlim(1));
         }
 
         private static GameSet gameSet(byte id)

@@ -586,6 +586,7 @@ namespace GALMEZO.Core
       try
       {
         this.state = SystemState.Idle;
+        IsGamePaused = false;
         _gameStartStopController?.GameStopped();
 
         if (!GlobalSettings.Instance.ShowStatisticsDialog)

@@ -50,7 +50,7 @@ namespace GALMEZO.Database
             if (GlobalSettings.Instance.Abort) return null;
             try
             {
-                return transactionSemaphore.WaitAsync().ContinueWith(t => { action(Instance); transactionSemaphore.Release(); });
+                return transactionSemaphore.WaitAsync().ContinueWith(t => { try { action(Instance); } finally { transactionSemaphore.Release(); } });
             }
             catch { xLog.LogMethod(typeof(DatabaseContext), nameof(BeginTransactionAsyc)); throw; }
         }
@@ -59,7 +59,7 @@ namespace GALMEZO.Database
             if (GlobalSettings.Instance.Abort) return null;
             try
             {
-                return transactionSemaphore.WaitAsync().ContinueWith(t => { action?.Invoke(Instance); Instance.SaveChanges(); transactionSemaphore.Release(); });
+                return transactionSemaphore.WaitAsync().ContinueWith(t => { try { action?.Invoke(Instance); Instance.SaveChanges(); } finally { transactionSemaphore.Release(); } });
             }
             catch { xLog.LogMethod(typeof(DatabaseContext), nameof(BeginTransactionAndSaveAsync)); throw; }
         }
@@ -67,7 +67,7 @@ namespace GALMEZO.Database
         {
             try
             {
-                return transactionSemaphore.WaitAsync().ContinueWith(t => { var result = func(Instance); transactionSemaphore.Release(); return result; });
+                return transactionSemaphore.WaitAsync().ContinueWith(t => { try { return func(Instance); } finally { transactionSemaphore.Release(); } });
             }
             catch { xLog.LogMethod(typeof(DatabaseContext), nameof(BeginTransactionAsyc)); throw; }
         }

@@ -33,9 +33,9 @@ namespace GALMEZO.Database
 
     public abstract class UserEvent : Event
     {
-        public Int32 UserId { get; set; }
+        public Int32? UserId { get; set; }
         [ForeignKey("UserId")]
-        public virtual User User { get; set; } = (Thread.CurrentPrincipal as GalmezoPrincipal).Identity;
+        public virtual User User { get; set; } = (Thread.CurrentPrincipal as GalmezoPrincipal).Identity is AnonymousUser ? null : (Thread.CurrentPrincipal as GalmezoPrincipal).Identity;
     }
 
     public class LogedInUserEvent : UserEvent

@@ -170,7 +170,7 @@ namespace GALMEZO.Database
         {
             try
             {
-                var user = await DatabaseContext.BeginTransactionAsyc(db => db.Users.Where(u => u.Name == userName).FirstOrDefault());
+                var user = await DatabaseContext.BeginTransactionAsyc(db => db.Users.Where(u => u.Name == userName && !u.IsDeleted).FirstOrDefault());
 
                 if (user?.validateUser(password) == true)
                 {
