@@ -2,14 +2,19 @@
 // It listens on UDP 8505 of the address it is given, answers the scan of NetAdapter (opcode 0x01, answer 0x81) with its
 // serial number and version, takes its channel and power (0x03) and passes the command frames of Command.prepareBody
 // (0x02) to a few emulated game sets, which answer the way the program reads them (Command.onAnswerReceived,
-// PacketCommand, InfoCommand, RamReadCommand, FlashReadPacketCommand, EventsCommand).
+// PacketCommand, InfoCommand, RamReadCommand, FlashReadPacketCommand, EventsCommand). With --gamebase it is also a game
+// base at the same address (AUL, version major 2), which answers the opcodes of AULCommands the way AUL reads them.
 //
-// Usage: RadioBaseStandIn.exe [address] [--gamesets 1,2,3] [--event N:B[,B...]]...
+// Usage: RadioBaseStandIn.exe [address] [--gamesets 1,2,3] [--event N:B[,B...]]... [--gamebase]
 //   address     where to listen (default 127.0.0.1)
 //   --gamesets  numbers of the game sets that answer, as the program shows them (1..64, default 1,2,3)
 //   --event     events that game set N reports to the events poll, each a byte: player id | code << 6
 //               (its own player id: code 0 died, 1 revival, 2 shot; another player's id: hit by that player,
 //               code = zone 0 left, 1 right, 2 back, 3 blaster). Player ids are given at the game start, from 0.
+//               N = 0: events of the game base, three bytes each, [code][value][value] (AULCommands: 0 hit on IR
+//               receiver value by team << 6 | player id, 1 input value in state value, 2 IR data sent)
+//   --gamebase  also a game base, serial number STANDIN00002: set state, events, flash erase (3 s, "busy" meanwhile)
+//               and flash write; it keeps and prints what is written
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -27,6 +32,7 @@ namespace RadioBaseStandIn
             var address = IPAddress.Loopback;
             var gameSets = new List<int> { 1, 2, 3 };
             var events = new Dictionary<int, List<byte>>();
+            var isGameBase = false;
             for (int i = 0; i < args.Length; i++)
             {
                 if (args[i] == "--gamesets")
@@ -43,14 +49,19 @@ namespace RadioBaseStandIn
                     }
                     events[number].AddRange(parts[1].Split(',').Select(parseByte));
                 }
+                else if (args[i] == "--gamebase")
+                {
+                    isGameBase = true;
+                }
                 else
                 {
                     address = IPAddress.Parse(args[i]);
                 }
             }
 
-            var radioBase = new RadioBase(address, gameSets, events);
-            Console.WriteLine($"Radio base stand-in {Encoding.ASCII.GetString(radioBase.SerialNumber)} on {address}:{RadioBase.PORT}, game sets {string.Join(",", gameSets)}");
+            var radioBase = new RadioBase(address, gameSets, events, isGameBase);
+            Console.WriteLine($"Radio base stand-in {Encoding.ASCII.GetString(radioBase.SerialNumber)} on {address}:{RadioBase.PORT}, game sets {string.Join(",", gameSets)}"
+                + (isGameBase ? $", game base {Encoding.ASCII.GetString(GameBase.SerialNumber)}" : ""));
             radioBase.Run();
         }
 
@@ -86,11 +97,13 @@ namespace RadioBaseStandIn
         public byte[] SerialNumber { get; } = Encoding.ASCII.GetBytes("STANDIN00001");
         readonly UdpClient udp;
         readonly List<GameSet> gameSets;
+        readonly GameBase gameBase;
         bool closed;
 
-        public RadioBase(IPAddress address, IEnumerable<int> gameSetNumbers, Dictionary<int, List<byte>> events)
+        public RadioBase(IPAddress address, IEnumerable<int> gameSetNumbers, Dictionary<int, List<byte>> events, bool isGameBase)
         {
             gameSets = gameSetNumbers.Select(n => new GameSet(n, DEVICE_ADDRESSES[n - 1], events.ContainsKey(n) ? events[n] : new List<byte>())).ToList();
+            gameBase = isGameBase ? new GameBase(events.ContainsKey(0) ? events[0] : new List<byte>()) : null;
             udp = new UdpClient(new IPEndPoint(address, PORT));
         }
 
@@ -102,10 +115,12 @@ namespace RadioBaseStandIn
                 {
                     var from = new IPEndPoint(IPAddress.Any, 0);
                     var dgram = udp.Receive(ref from);
-                    var answer = handle(dgram);
-                    if (answer != null)
+                    foreach (var answer in new[] { handle(dgram, SerialNumber, execute), gameBase == null ? null : handle(dgram, GameBase.SerialNumber, gameBase.Execute) })
                     {
-                        udp.Send(answer, answer.Length, from);
+                        if (answer != null)
+                        {
+                            udp.Send(answer, answer.Length, from);
+                        }
                     }
                 }
             }
@@ -120,38 +135,47 @@ namespace RadioBaseStandIn
             udp.Close();
         }
 
-        byte[] handle(byte[] dgram)
+        /// <summary>
+        /// The answer of the device with this serial number (execute: opcode, data), or null when it does not answer
+        /// </summary>
+        static byte[] handle(byte[] dgram, byte[] serialNumber, Func<byte, byte[], byte[]> execute)
         {
             if (dgram.Length < 15)
             {
                 return null;
             }
             var serial = dgram.Take(12).ToArray();
-            if (!serial.SequenceEqual(SerialNumber) && !serial.SequenceEqual(SN_BROADCAST))
+            if (!serial.SequenceEqual(serialNumber) && !serial.SequenceEqual(SN_BROADCAST))
             {
                 return null;
             }
-            var opcode = dgram[14];
-            var data = dgram.Skip(15).ToArray();
+            var answer = execute(dgram[14], dgram.Skip(15).ToArray());
+            return answer == null ? null : serialNumber.Concat(new[] { dgram[12], dgram[13], (byte)(dgram[14] | 0x80) }).Concat(answer).ToArray();
+        }
 
-            byte[] answer;
+        byte[] execute(byte opcode, byte[] data)
+        {
             switch (opcode)
             {
                 case SCAN:
-                    var days = (ushort)(MANUFACTURED - new DateTime(2000, 1, 1)).Days;
-                    answer = new byte[] { VERSION_MINOR, VERSION_MAJOR, (byte)days, (byte)(days >> 8) };
-                    break;
+                    return ScanAnswer(VERSION_MAJOR);
                 case RADIO_SETTINGS:
                     Console.WriteLine($"Chanel {data[0]}, power {data[1]}");
-                    answer = new byte[0];
-                    break;
+                    return new byte[0];
                 case RADIO_TRANSFER:
-                    answer = transfer(data);
-                    break;
+                    return transfer(data);
                 default:
                     return null;
             }
-            return SerialNumber.Concat(new[] { dgram[12], dgram[13], (byte)(opcode | 0x80) }).Concat(answer).ToArray();
+        }
+
+        /// <summary>
+        /// [version minor][version major][manufacture date, days from 2000-01-01 LE]
+        /// </summary>
+        public static byte[] ScanAnswer(byte major)
+        {
+            var days = (ushort)(MANUFACTURED - new DateTime(2000, 1, 1)).Days;
+            return new byte[] { VERSION_MINOR, major, (byte)days, (byte)(days >> 8) };
         }
 
         /// <summary>
@@ -184,6 +208,71 @@ namespace RadioBaseStandIn
                 }
             }
             return answer.ToArray();
+        }
+    }
+
+    /// <summary>
+    /// A game base (AUL) as the program sees it on the LAN (AUL, AULCommands): its state, events and sound flash
+    /// </summary>
+    public class GameBase
+    {
+        const byte VERSION_MAJOR = 2;
+        const byte STATUS_OK = 0x00;
+        const byte STATUS_BUSY = 0x01;
+        const int EVENT_LENGTH = 3;
+        const int EVENTS_IN_ANSWER = 16;
+        const int SECTOR_LENGTH = 256;
+        static readonly TimeSpan ERASE_TIME = TimeSpan.FromSeconds(3);
+
+        public static readonly byte[] SerialNumber = Encoding.ASCII.GetBytes("STANDIN00002");
+        readonly byte[] flash = new byte[0x10000 * SECTOR_LENGTH];
+        readonly List<byte> events;
+        DateTime? erasingUntil;
+
+        public GameBase(List<byte> events)
+        {
+            this.events = events;
+        }
+
+        /// <summary>
+        /// The data of the answer, or null when the game base does not answer
+        /// </summary>
+        public byte[] Execute(byte opcode, byte[] data)
+        {
+            switch (opcode)
+            {
+                case 0x01: // scan
+                    return RadioBase.ScanAnswer(VERSION_MAJOR);
+                case 0x03: // radio settings (Base.connect)
+                    return new byte[0];
+                case 0x10: // set state: set blocks [code][values]...
+                    Console.WriteLine($"Game base: state {BitConverter.ToString(data)}");
+                    return new[] { STATUS_OK };
+                case 0x11: // events [last event id LE]: [count][first id LE][events]
+                    var first = data[0] | data[1] << 8;
+                    var count = Math.Max(0, Math.Min(EVENTS_IN_ANSWER, events.Count / EVENT_LENGTH - first));
+                    return new[] { (byte)count, data[0], data[1] }.Concat(events.Skip(first * EVENT_LENGTH).Take(count * EVENT_LENGTH)).ToArray();
+                case 0x12: // flash erase: the first request begins it, busy until it has taken its time
+                    if (erasingUntil == null)
+                    {
+                        erasingUntil = DateTime.Now + ERASE_TIME;
+                        Array.Clear(flash, 0, flash.Length);
+                    }
+                    if (DateTime.Now < erasingUntil)
+                    {
+                        return new[] { STATUS_BUSY };
+                    }
+                    erasingUntil = null;
+                    Console.WriteLine("Game base: flash erased");
+                    return new[] { STATUS_OK };
+                case 0x13: // flash write [sector LE][256 bytes]
+                    var sector = data[0] | data[1] << 8;
+                    Array.Copy(data, 2, flash, sector * SECTOR_LENGTH, data.Length - 2);
+                    Console.WriteLine($"Game base: flash sector {sector} {BitConverter.ToString(flash, sector * SECTOR_LENGTH, data.Length - 2)}");
+                    return new[] { STATUS_OK };
+                default:
+                    return null;
+            }
         }
     }
 

@@ -15,6 +15,7 @@ using GALMEZO.Core;
 using GALMEZO.Core.Commands;
 using GALMEZO.Core.Devices;
 using GALMEZO.Core.Scripts;
+using GALMEZO.Core.Sounds;
 using Xunit;
 using static GALMEZO.Core.Scripts.Team;
 
@@ -28,7 +29,8 @@ namespace GALMEZO.Tests
     /// game sets with the glow settings of the database. Test code reaches the program's ImmutableArrays by reflection:
     /// under Mono the test host's System.Collections.Immutable is not the one the program binds to.
     /// While they run they are Core's instance and game sets, so no other test runs beside them; the network card's
-    /// scan leaves the database's transaction lock taken (Core.addBase fails in the database), so it is renewed after.
+    /// scan leaves the database's transaction lock taken (Core.addBase fails in the database), so it is renewed after,
+    /// and Core's bases are forgotten.
     /// </summary>
     [CollectionDefinition(nameof(RadioTests), DisableParallelization = true)]
     [Collection(nameof(RadioTests))]
@@ -39,6 +41,8 @@ namespace GALMEZO.Tests
         private static readonly FieldInfo allDevices = typeof(Device).GetField("_allDevices", Fields);
         private static readonly FieldInfo transactionLock = typeof(Core.Core).Assembly.GetType("GALMEZO.Database.DatabaseContext").GetField("transactionSemaphore", Fields);
         private static readonly Core.Core core = new Core.Core(true, null);
+        private static readonly FieldInfo coreBases = typeof(Core.Core).GetField("_bases", Fields);
+        private static readonly object noBases = coreBases.GetValue(core);
         private static readonly GameSet[] gameSets = { gameSet(0), gameSet(1), gameSet(2), gameSet(3) };
         private static readonly object devices = allDevices.FieldType.Assembly.GetType("System.Collections.Immutable.ImmutableArray").GetMethods()
             .First(m => m.Name == "Create" && m.GetParameters().Length == 1 && m.GetParameters()[0].ParameterType.IsArray)
@@ -64,6 +68,7 @@ namespace GALMEZO.Tests
             instance.SetValue(null, programCore);
             allDevices.SetValue(null, programDevices);
             transactionLock.SetValue(null, new SemaphoreSlim(1));
+            coreBases.SetValue(core, noBases);
         }
 
         private static GameSet gameSet(byte id)
@@ -102,6 +107,31 @@ namespace GALMEZO.Tests
                 }
                 prepareGameSets();
             }
+        }
+
+        // the radio base stand-in on 127.0.0.1:8505 (dotnet test builds it beside the tests); its lines go to output
+        private static Process standIn(string args, BlockingCollection<string> output)
+        {
+            var exe = Path.Combine(Path.GetDirectoryName(typeof(RadioTests).Assembly.Location), "RadioBaseStandIn.exe");
+            var mono = Type.GetType("Mono.Runtime") != null;
+            var process = new Process { StartInfo = new ProcessStartInfo(mono ? "mono" : exe, mono ? $"\"{exe}\" {args}" : args) { UseShellExecute = false, RedirectStandardOutput = true } };
+            process.OutputDataReceived += (s, e) => { if (e.Data != null) output.Add(e.Data); else output.CompleteAdding(); };
+            process.Start();
+            process.BeginOutputReadLine();
+            return process;
+        }
+
+        // once the stand-in says it listens: a network card as Core.scanAdapters makes it, on the loopback, and the scan it broadcasts every 10 s
+        private static async Task scan(BlockingCollection<string> output)
+        {
+            Assert.True(output.TryTake(out _, 30000));
+            var adapter = (NetAdapter)FormatterServices.GetUninitializedObject(typeof(NetAdapter));
+            typeof(NetAdapter).GetField("_map", Fields).SetValue(adapter, new ConcurrentDictionary<int, TaskCompletionSource<NetAdapter.AnswerFromBase>>());
+            typeof(NetAdapter).GetField("_dGramIdLocker", Fields).SetValue(adapter, new object());
+            adapter.LocalIP = adapter.BroadcastIP = IPAddress.Loopback;
+            adapter.client = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
+            adapter.startReceiver();
+            await adapter.sendCommandAsync(0x01);
         }
 
         private static async Task until(Func<bool> done)
@@ -171,27 +201,12 @@ namespace GALMEZO.Tests
         {
             // the stand-in plays game set 4 (radio address 0x16), which reports two shots of its player
             var gameSet = gameSets[3];
-            var exe = Path.Combine(Path.GetDirectoryName(typeof(RadioTests).Assembly.Location), "RadioBaseStandIn.exe");
-            var args = "127.0.0.1 --gamesets 4 --event 4:0x80,0x80";
-            var mono = Type.GetType("Mono.Runtime") != null;
-            var listening = new TaskCompletionSource<bool>();
-            var standIn = new Process { StartInfo = new ProcessStartInfo(mono ? "mono" : exe, mono ? $"\"{exe}\" {args}" : args) { UseShellExecute = false, RedirectStandardOutput = true } };
-            standIn.OutputDataReceived += (s, e) => listening.TrySetResult(e.Data != null);
-            standIn.Start();
-            standIn.BeginOutputReadLine();
+            var output = new BlockingCollection<string>();
+            var process = standIn("127.0.0.1 --gamesets 4 --event 4:0x80,0x80", output);
             Base found = null;
             try
             {
-                Assert.True(await Task.WhenAny(listening.Task, Task.Delay(30000)) == listening.Task && listening.Task.Result);
-
-                // a network card as Core.scanAdapters makes it, on the loopback, and the scan it broadcasts every 10 s
-                var adapter = (NetAdapter)FormatterServices.GetUninitializedObject(typeof(NetAdapter));
-                typeof(NetAdapter).GetField("_map", Fields).SetValue(adapter, new ConcurrentDictionary<int, TaskCompletionSource<NetAdapter.AnswerFromBase>>());
-                typeof(NetAdapter).GetField("_dGramIdLocker", Fields).SetValue(adapter, new object());
-                adapter.LocalIP = adapter.BroadcastIP = IPAddress.Loopback;
-                adapter.client = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
-                adapter.startReceiver();
-                await adapter.sendCommandAsync(0x01);
+                await scan(output);
 
                 // Core.addBase records it, then reads its settings from the database (not under Mono)
                 await until(() => bases().Any());
@@ -230,8 +245,45 @@ namespace GALMEZO.Tests
                     found.IsEnabled = false;
                     await Task.Delay(1000);
                 }
-                standIn.Kill();
-                standIn.WaitForExit();
+                process.Kill();
+                process.WaitForExit();
+            }
+        }
+
+        [Fact]
+        public async Task StandInGameBaseIsFoundAndGetsItsSoundsThroughAnErase()
+        {
+            // the stand-in is also a game base (version major 2), whose flash erase takes 3 s
+            var output = new BlockingCollection<string>();
+            var process = standIn("127.0.0.1 --gamebase", output);
+            var file = Path.GetTempFileName();
+            try
+            {
+                await scan(output);
+
+                // both answer the scan; the second Core.addBase waits for the database lock the first left taken:
+                // released, it fails as the first did and the network card reads on
+                await until(() => bases().Count() == 2);
+                ((SemaphoreSlim)transactionLock.GetValue(null)).Release();
+                var gameBase = Assert.IsType<AUL>(bases().Single(b => !b.isRadio));
+                Assert.Equal("STANDIN00002", Encoding.ASCII.GetString(gameBase.serialNumber));
+
+                // the game-base sound list, one converted sound of a sector: the 512-byte table, then the sound from sector 2
+                File.WriteAllBytes(file, Enumerable.Repeat((byte)0x81, 256).ToArray());
+                core.SoundListForGameBase.Add(new Sound { TypeOfEvent = Sound.EventType.StartGame, FileInfo = new FileInfo(file) });
+                Assert.Null(await core.SoundListForGameBase.updateSoundsInGameBasesAsync(new[] { gameBase }, null, CancellationToken.None));
+
+                // what the stand-in keeps, written from the last sector
+                await until(() => output.Any(line => line.StartsWith("Game base: flash sector 0 ")));
+                Assert.Contains("Game base: flash erased", output);
+                Assert.Contains("Game base: flash sector 2 " + BitConverter.ToString(Enumerable.Repeat((byte)0x81, 256).ToArray()), output);
+            }
+            finally
+            {
+                core.SoundListForGameBase.Clear();
+                File.Delete(file);
+                process.Kill();
+                process.WaitForExit();
             }
         }
     }

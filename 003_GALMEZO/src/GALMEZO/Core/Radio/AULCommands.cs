@@ -1,3 +1,4 @@
+// These frame layouts are this program's own, written from its callers (the first commit holds no device description).
 namespace GALMEZO.Core.Commands
 {
     /// <summary>

@@ -1,3 +1,4 @@
+// These frame layouts are this program's own, written from its callers (the first commit holds no device description).
 using System;
 using System.Collections.Concurrent;
 using System.ComponentModel;

@@ -472,6 +472,7 @@ namespace GALMEZO.Core.Sounds
                         {
                             throw new TimeoutException(string.Format(Resources.soundListUpdate_ErrorOnClear, gameBase.name));
                         } // if
+                        await Task.Delay(100, cancellationToken); // the game base answers "busy" while it erases
                     } // while
 
                     // Updating eachGameBase sector
