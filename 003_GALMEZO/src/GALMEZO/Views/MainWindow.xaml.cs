@@ -326,7 +326,9 @@ namespace GALMEZO.Views
 		{
 			try
 			{
+				var page = dialogPage;
 				popDialog();
+				page?.OnClosedOutside();
 			}
 			catch
 			{
