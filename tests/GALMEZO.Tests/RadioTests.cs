@@ -191,6 +191,11 @@ namespace GALMEZO.Tests
             // no answer: the game set's base is forgotten and the command goes to every radio base
             new EventsCommand(player).onAnswerReceived(radioBase, new byte[] { 0x00 });
             Assert.Null(player.radioBase);
+
+            // no radio base is enabled: the command fails at once
+            var enqueued = new EventsCommand(player).Enqueue();
+            Assert.True(enqueued.Wait(1000));
+            Assert.False(enqueued.Result);
         }
 
         [Fact]

@@ -178,6 +178,12 @@ namespace GALMEZO.Core.Commands
             {
                 isBroadcast = true;
                 waitedAnswersCount = Core.Instance.bases.Where(b => b.isRadio && b.IsEnabled).Count();
+                if (waitedAnswersCount == 0)
+                {
+                    isEnqueued = false;
+                    onFaildAnswer();
+                    CommandCompletedSource.TrySetResult(false);
+                }
                 ImmutableArray<Base>.Enumerator bases_enumerator = Core.Instance.bases.GetEnumerator();
                 while (bases_enumerator.MoveNext())
                 {
