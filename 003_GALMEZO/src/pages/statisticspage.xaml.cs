@@ -161,10 +161,10 @@ namespace GALMEZO
       try
       {
 
-        var t1 = await DatabaseContext.BeginTransactionAsyc(db => db.Events.Min(e => e.Time));
-        MinTime = t1;
-        var t2 = await DatabaseContext.BeginTransactionAsyc(db => db.Events.Max(e => e.Time));
-        MaxTime = t2;
+        var t1 = await DatabaseContext.BeginTransactionAsyc(db => db.Events.Min(e => (Int64?)e.Time));
+        MinTime = t1 ?? MinTime;
+        var t2 = await DatabaseContext.BeginTransactionAsyc(db => db.Events.Max(e => (Int64?)e.Time));
+        MaxTime = t2 ?? MaxTime;
 
         this.NotifyPropertyChanged(PropertyChanged, nameof(MinTime), nameof(MaxTime));
 
@@ -760,9 +760,9 @@ namespace GALMEZO
     {
       try
       {
-        long bT = periods.Min(p => DatTimeEx.DateTimeToUnixTimestamp(p.Item1));
-        long eT = periods.Max(p => DatTimeEx.DateTimeToUnixTimestamp(p.Item2));
-        return DatabaseContext.BeginTransactionAsyc(db => db.Games.Where(g => g.StartEvent.Time >= bT && g.StartEvent.Time <= eT).ToList());
+        long bT = periods.Skip(startIdx).Take(length).Min(p => DatTimeEx.DateTimeToUnixTimestamp(p.Item1));
+        long eT = periods.Skip(startIdx).Take(length).Max(p => DatTimeEx.DateTimeToUnixTimestamp(p.Item2));
+        return DatabaseContext.BeginTransactionAsyc(db => db.Games.Where(g => g.StartEvent.Time >= bT && g.StartEvent.Time < eT).ToList());
       }
       catch (Exception ex)
       {
