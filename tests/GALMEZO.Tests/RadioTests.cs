@@ -42,9 +42,7 @@ namespace GALMEZO.Tests
         private static readonly FieldInfo coreBases = typeof(Core.Core).GetField("_bases", Fields);
         private static readonly object noBases = coreBases.GetValue(core);
         private static readonly GameSet[] gameSets = { gameSet(0), gameSet(1), gameSet(2), gameSet(3) };
-        private static readonly object devices = allDevices.FieldType.Assembly.GetType("System.Collections.Immutable.ImmutableArray").GetMethods()
-            .First(m => m.Name == "Create" && m.GetParameters().Length == 1 && m.GetParameters()[0].ParameterType.IsArray)
-            .MakeGenericMethod(typeof(Device)).Invoke(null, new object[] { gameSets.ToArray<Device>() });
+        private static readonly object devices = immutableArray(gameSets.ToArray<Device>());
         private static readonly Base radioBase = new Base(new byte[12], null, IPAddress.Loopback) { power = Base.Power.power_18dBm };
 
         private readonly object programCore = instance.GetValue(null);
@@ -67,6 +65,11 @@ namespace GALMEZO.Tests
             allDevices.SetValue(null, programDevices);
             coreBases.SetValue(core, noBases);
         }
+
+        // the program's ImmutableArray<T> of the items
+        private static object immutableArray<T>(params T[] items) => allDevices.FieldType.Assembly.GetType("System.Collections.Immutable.ImmutableArray").GetMethods()
+            .First(m => m.Name == "Create" && m.GetParameters().Length == 1 && m.GetParameters()[0].ParameterType.IsArray)
+            .MakeGenericMethod(typeof(T)).Invoke(null, new object[] { items });
 
         private static GameSet gameSet(byte id)
         {
@@ -196,6 +199,46 @@ namespace GALMEZO.Tests
             var enqueued = new EventsCommand(player).Enqueue();
             Assert.True(enqueued.Wait(1000));
             Assert.False(enqueued.Result);
+        }
+
+        // an enabled radio base that counts the rounds of the status thread
+        private class CountingBase : Base
+        {
+            public int rounds;
+
+            public CountingBase() : base(new byte[12], null, IPAddress.Loopback)
+            {
+                IsEnabled = true;
+            }
+
+            public override bool isRadio
+            {
+                get
+                {
+                    Interlocked.Increment(ref rounds);
+                    return true;
+                }
+            }
+        }
+
+        [Fact]
+        public async Task StatusThreadWaitsAfterAFailedRound()
+        {
+            // no game sets: every round fails on the empty device list
+            var statusCore = new Core.Core(true, null);
+            var countingBase = new CountingBase();
+            coreBases.SetValue(statusCore, immutableArray<Base>(countingBase));
+            allDevices.SetValue(null, immutableArray<Device>());
+            try
+            {
+                statusCore.startUpdateDevicesStatusThread();
+                await Task.Delay(1000);
+            }
+            finally
+            {
+                coreBases.SetValue(statusCore, noBases);
+            }
+            Assert.InRange(countingBase.rounds, 1, 5);
         }
 
         [Fact]

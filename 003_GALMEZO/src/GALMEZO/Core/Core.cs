@@ -354,6 +354,7 @@ namespace GALMEZO.Core
             catch(Exception ex)
             {
               BaseExtentionLibrary.xLog.LogException(ex);
+              await Task.Delay(500);
             };
           }
         });
