@@ -164,8 +164,14 @@ namespace GALMEZO.Core.Sounds
         {
             try
             {
-                _wavePlayer.PlaybackStopped -= WavePlayerOnPlaybackStopped;
-                _wavePlayer.Dispose();
+                var player = (WaveOut)sender;
+                player.PlaybackStopped -= WavePlayerOnPlaybackStopped;
+                player.Dispose();
+                if (player != _wavePlayer)
+                {
+                    return;
+                }
+
                 _wavePlayer = null;
 
                 if (playing == this)
