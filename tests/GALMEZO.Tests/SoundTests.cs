@@ -100,6 +100,17 @@ namespace GALMEZO.Tests
             list.RemoveAt(0);
             list.Add(sound(Sound.EventType.DeathPlayer, 14, 0x80));
 
+            // a sound cannot take the place of another with a taken event; the sound left in place frees its event when it changes
+            list.Add(sound(Sound.EventType.Shot, 14, 0x80));
+            Assert.Throws<InvalidOperationException>(() => list[0] = sound(Sound.EventType.Shot, 14, 0x80));
+            list[0].TypeOfEvent = Sound.EventType.Custom;
+            list.Add(sound(Sound.EventType.DeathPlayer, 14, 0x80));
+
+            // a sound put in its place takes the event it is given
+            list[0] = sound(Sound.EventType.Custom, 14, 0x80);
+            list[0].TypeOfEvent = Sound.EventType.RoundStart;
+            Assert.Throws<InvalidOperationException>(() => list.Add(sound(Sound.EventType.RoundStart, 14, 0x80)));
+
             while (list.Count < 61)
             {
                 list.Add(sound(Sound.EventType.Custom, 14, 0x80));

@@ -124,7 +124,6 @@ namespace GALMEZO.Core.Sounds
             try
             {
                 var oldItem = this[index];
-                oldItem.PropertyChanged -= Item_PropertyChanged;
 
                 if (oldItem.TypeOfEvent != item.TypeOfEvent && !AvailableEventTypes.Contains(item.TypeOfEvent))
                 {
@@ -132,6 +131,8 @@ namespace GALMEZO.Core.Sounds
                 }
 
                 base.SetItem(index, item);
+                oldItem.PropertyChanged -= Item_PropertyChanged;
+                item.PropertyChanged += Item_PropertyChanged;
 
                 if (oldItem.TypeOfEvent != item.TypeOfEvent)
                 {
