@@ -242,6 +242,19 @@ namespace GALMEZO.Tests
         }
 
         [Fact]
+        public void GameBaseInAScenarioFollowsItsSerialNumber()
+        {
+            var first = new AUL(Encoding.ASCII.GetBytes("GAMEBASE0001"), null, IPAddress.Loopback);
+            var second = new AUL(Encoding.ASCII.GetBytes("GAMEBASE0002"), null, IPAddress.Loopback);
+            coreBases.SetValue(core, immutableArray<Base>(first, second));
+            var inGame = new AULInGame(first.serialNumber, new Scenario());
+            Assert.Same(first, inGame.Aul);
+
+            inGame.AulSerialNumber = second.serialNumber;
+            Assert.Same(second, inGame.Aul);
+        }
+
+        [Fact]
         public async Task StandInOnLoopbackIsFoundAndRunsAGame()
         {
             // the stand-in plays game set 4 (radio address 0x16), which reports two shots of its player

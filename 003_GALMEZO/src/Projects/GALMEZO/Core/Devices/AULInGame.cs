@@ -24,7 +24,7 @@ namespace GALMEZO.Core.Devices
         public string Nameru { get { return _Nameru; } set { _Nameru = value; this.NotifyPropertyChanged(PropertyChanged, "Nameru"); } }
         private string _Name, _Nameen, _Nameru;
 
-        public byte[] AulSerialNumber { get { return _AulSerialNumber; } set { _AulSerialNumber = value; this.NotifyPropertyChanged(PropertyChanged, "AulSerialNumber", "Aul"); } }
+        public byte[] AulSerialNumber { get { return _AulSerialNumber; } set { _AulSerialNumber = value; _aul = null; this.NotifyPropertyChanged(PropertyChanged, "AulSerialNumber", "Aul"); } }
         private byte[] _AulSerialNumber;
 
         private AUL _aul;
