@@ -241,6 +241,28 @@ namespace GALMEZO.Tests
         }
 
         [Fact]
+        public void AClauseWithoutArgumentsIsNotConfigured()
+        {
+            var script = newScript();
+            var rule = new CounterValueChangedEventExecutor(script, script);
+            script.addEvents(rule);
+
+            rule.addClause(new ClauseNullable<Team>(rule));
+
+            Assert.False(script.IsFullyConfigured);
+        }
+
+        [Fact]
+        public void AClauseDoesNotHoldWhenItsSecondArgumentHasNoValue()
+        {
+            var script = newScript();
+            var rule = new CounterValueChangedEventExecutor(script, script);
+            var clause = new Clause<double>(rule) { firstArgument = new ConstValueTarget<double>(3, script), secondArgument = rule.targets.OfType<CounterTarget>().Single().Value, operand = Operand.Greater };
+
+            Assert.False(clause.resolve(new Dictionary<string, object> { ["counter"] = null }));
+        }
+
+        [Fact]
         public async Task ARuleWhoseClauseDoesNotHoldRunsNoAction()
         {
             var (script, goals, result) = scoring();

@@ -134,7 +134,8 @@ namespace GALMEZO.Core.Scripts
             }
         }
 
-        public bool IsSelfConfigured => ((firstArgument as IConfiguredInfo)?.IsFullyConfigured ?? true) 
+        public bool IsSelfConfigured => firstArgument != null && secondArgument != null
+            && ((firstArgument as IConfiguredInfo)?.IsFullyConfigured ?? true) 
             && ((secondArgument as IConfiguredInfo)?.IsFullyConfigured ?? true);
 
         public bool IsChildrenConfigured => nextClause?.IsFullyConfigured ?? true;

@@ -37,7 +37,7 @@ namespace GALMEZO.Core.Scripts
                 var f = firstArgument.resolve(inputs);
                 var p = secondArgument.resolve(inputs);
 
-                if ((f is null) || (secondArgument is null))
+                if ((f is null) || (p is null))
                     return false;
 
                 var cmpResult = ((IComparable)f).CompareTo(p);
@@ -129,7 +129,7 @@ namespace GALMEZO.Core.Scripts
             }
         }
 
-        public bool IsSelfConfigured => ((firstArgument as IConfiguredInfo)?.IsFullyConfigured ?? true) && ((secondArgument as IConfiguredInfo)?.IsFullyConfigured ?? true);
+        public bool IsSelfConfigured => firstArgument != null && secondArgument != null && ((firstArgument as IConfiguredInfo)?.IsFullyConfigured ?? true) && ((secondArgument as IConfiguredInfo)?.IsFullyConfigured ?? true);
         public bool IsChildrenConfigured => nextClause?.IsFullyConfigured ?? true;
         public bool IsFullyConfigured => IsSelfConfigured && IsChildrenConfigured;
     }
