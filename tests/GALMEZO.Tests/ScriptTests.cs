@@ -241,6 +241,23 @@ namespace GALMEZO.Tests
         }
 
         [Fact]
+        public void AConstantOfARuleReadsBackFromItsPath()
+        {
+            var script = newScript();
+            var time = script.createCounter("Time (s)");
+            var rule = new CounterValueChangedEventExecutor(script, script);
+
+            var counter = (ConstNullableValueTarget<Counter>)rule.ITargetFromPath(new ConstNullableValueTarget<Counter>(time, script).ToPath());
+            var noTeam = (ConstNullableValueTarget<Team>)rule.ITargetFromPath(new ConstNullableValueTarget<Team>(null, script).ToPath());
+            var noCounter = (ConstNullableValueTarget<Counter>)rule.ITargetFromPath(new ConstNullableValueTarget<Counter>(null, script).ToPath());
+
+            Assert.Same(time, counter.Value);
+            Assert.Null(noTeam.Value);
+            Assert.Null(noTeam.parentTarget);
+            Assert.Null(noCounter.Value);
+        }
+
+        [Fact]
         public void AClauseWithoutArgumentsIsNotConfigured()
         {
             var script = newScript();

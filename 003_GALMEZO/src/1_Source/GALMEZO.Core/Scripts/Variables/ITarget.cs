@@ -34,14 +34,14 @@ namespace GALMEZO.Core.Scripts
                         {
                             var value = (target as ConstNullableValueTarget<Team>).Value;
                             var text = (target.Game.teams.IndexOf(value)).ToString();
-                            return "(" + value.GetType().AssemblyQualifiedName + ")" + text;
+                            return "(" + typeof(Team).AssemblyQualifiedName + ")" + text;
                         }
                     }
                     else
                     {
                         var value = (target as IValue).Value;
-                        var text = value is Team ? target.Game.teams.IndexOf(value as Team).ToString() : value.ToString();
-                        return "(" + value.GetType().AssemblyQualifiedName + ")" + text;
+                        var text = value is Team ? target.Game.teams.IndexOf(value as Team).ToString() : value?.ToString();
+                        return "(" + (value?.GetType() ?? target.GetValueType()).AssemblyQualifiedName + ")" + text;
                     }
                 }
                 else return AsPathFromParent(target);
@@ -100,9 +100,9 @@ namespace GALMEZO.Core.Scripts
                 else
                     if (Path.First() == '(')
                 {
-                    var parts = Path.Split('(', ')');
-                    var typeName = parts[1];
-                    var value = parts[2];
+                    var parts = Path.Substring(1).Split(new[] { ')' }, 2);
+                    var typeName = parts[0];
+                    var value = parts[1];
                     var type = Type.GetType(typeName);
                     if (type.Equals(typeof(Counter)))
                     {
@@ -117,7 +117,7 @@ namespace GALMEZO.Core.Scripts
                             t.setParentTarget(ITargetFromPath<Target<Team>>(eventExecutor, value.Substring("Path:".Length)));
                             target = (T)(t as ITarget);
                         }
-                        else target = (T)(new ConstNullableValueTarget<Team>(eventExecutor.game.teams[int.Parse(value)], eventExecutor.game) as ITarget);
+                        else target = (T)(new ConstNullableValueTarget<Team>(eventExecutor.game.teams.ElementAtOrDefault(int.Parse(value)), eventExecutor.game) as ITarget);
                     }
                     else
                     {
