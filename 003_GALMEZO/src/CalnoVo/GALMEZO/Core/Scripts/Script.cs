@@ -1303,6 +1303,7 @@ namespace GALMEZO.Core.Scripts
                                 commonProgress += progressStep;
                                 updateProgress(commonProgress, 1, Properties.Resources.scriptStartHardwareSettings);
                             }
+                            t.GetAwaiter().GetResult();
                         }));
 
                 throwExceptionIfCanceled();
@@ -1315,6 +1316,7 @@ namespace GALMEZO.Core.Scripts
                                 commonProgress += progressStep;
                                 updateProgress(commonProgress, 1, Properties.Resources.scriptStartHardwareSettings);
                             }
+                            t.GetAwaiter().GetResult();
                         }));
                 throwExceptionIfCanceled();
             }
