@@ -1,4 +1,5 @@
 using GALMEZO.Properties;
+using GALMEZO.Views;
 using GALMEZO.Views.Controls;
 using System;
 using System.Collections.Generic;
@@ -158,6 +159,7 @@ namespace GALMEZO.Core.Scripts
                 }
                 catch (Exception e)
                 {
+                    e.ShowError();
                 }
                 GALMEZO.ConfigurationSettings.ReloadScript(team.script);
             }
