@@ -232,9 +232,10 @@ namespace GALMEZO.Views.Dialogs
             public async Task SetScript(Script script)
             {
                 await Task.Run(() => Script = script);
+                var roundTime = script.roundTime;
                 this.TeamsCount = script.teamsCount;
-                this.GameSeconds = script.roundTime.Seconds;
-                this.GameMinutes = script.roundTime.Minutes;
+                this.GameSeconds = roundTime.Seconds;
+                this.GameMinutes = roundTime.Minutes;
                 this.CountdownSeconds = (int)script.timeToStartInSec;
                 this.Name = script.name;
 
