@@ -1597,6 +1597,11 @@ namespace GALMEZO.Properties {
                 return ResourceManager.GetString("scriptStartHardwareSettings", resourceCulture);
             }
         }
+        public static string scriptNotConfigured {
+            get {
+                return ResourceManager.GetString("scriptNotConfigured", resourceCulture);
+            }
+        }
         public static string scriptStartRunScript {
             get {
                 return ResourceManager.GetString("scriptStartRunScript", resourceCulture);

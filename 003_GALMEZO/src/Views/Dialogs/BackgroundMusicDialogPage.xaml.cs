@@ -36,6 +36,7 @@ namespace GALMEZO.Views.Dialogs
                 var unconfiguredEvent = viewModel.Script.events.First(p => !p.IsFullyConfigured);
                 var toFocus = !unconfiguredEvent.IsSelfConfigured ? unconfiguredEvent : (unconfiguredEvent.actions.First(p => !p.IsFullyConfigured).
                     IsSelfConfigured ? (object)unconfiguredEvent.actions.First(p => !p.IsFullyConfigured).enabledParameters.FirstOrDefault(p => !p.IsFullyConfigured) : unconfiguredEvent.actions.First(p => !p.IsFullyConfigured));
+                new ErrorDialogPage(Properties.Resources.scriptNotConfigured).Show();
             }
             else
             {
