@@ -97,6 +97,8 @@ namespace GALMEZO.Views.Controls
             base.OnPropertyChanged(e);
             if (e.Property == RulesProperty)
             {
+                if (e.OldValue is IRules oldRules)
+                    oldRules.EventsChangedEvent -= Script_EventsChangedEvent;
                 creatTree();
                 updateChildren();
             }
@@ -216,6 +218,8 @@ namespace GALMEZO.Views.Controls
                 this.canvas = canvas;
                 this.data = data;
             }
+
+            public virtual void release() => children.ForEach(c => c.release());
         }
 
         private class EventTreeElement : TreeElement
@@ -233,6 +237,13 @@ namespace GALMEZO.Views.Controls
                     addAction(action);
             }
 
+            public override void release()
+            {
+                (data as CustomEventExecutor).ActionsChangedEvent -= EventExecutor_ActionsChangedEvent;
+                (data as CustomEventExecutor).ClausesChangedEvent -= EventExecutor_ClausesChangedEvent;
+                base.release();
+            }
+
             protected void addAction(Action action)
             {
                 children.Add(new ActionTreeElement(canvas, action));
@@ -247,6 +258,7 @@ namespace GALMEZO.Views.Controls
                 }
                 else
                 {
+                    children.FindAll(c => actions.Contains(c.data)).ForEach(c => c.release());
                     children.RemoveAll(c => actions.Contains(c.data));
                 }
                 canvas.updateChildren();
@@ -563,8 +575,11 @@ namespace GALMEZO.Views.Controls
 
         private void creatTree()
         {
+            tree.ForEach(e => e.release());
+            tree.Clear();
             if (Rules != null)
             {
+                Rules.EventsChangedEvent -= Script_EventsChangedEvent;
                 Rules.EventsChangedEvent += Script_EventsChangedEvent;
                 foreach (CustomEventExecutor eventExecutor in Rules.events)
                 {
@@ -589,6 +604,7 @@ namespace GALMEZO.Views.Controls
             }
             else
             {
+                tree.FindAll(e => events.Contains(e.data)).ForEach(e => e.release());
                 tree.RemoveAll(e => events.Contains(e.data));
             }
             updateChildren();
@@ -616,6 +632,8 @@ namespace GALMEZO.Views.Controls
                         createParameterTreeElement(parameter.Value);
                 }
             }
+
+            public override void release() => (data as Action).ParameterStateChanged -= Action_ParameterStateChanged;
 
             protected void createParameterTreeElement(Parameter parameter)
             {
