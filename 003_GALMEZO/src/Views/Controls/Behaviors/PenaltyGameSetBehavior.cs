@@ -36,7 +36,7 @@ namespace GALMEZO.Views.Controls.Behaviors
 
 
         public static readonly DependencyProperty PenaltyTypeProperty =
-            DependencyProperty.Register("PenaltyType", typeof(PenaltyType), typeof(PenaltyGameSetBehavior), new PropertyMetadata(default(PenaltyType)));
+            DependencyProperty.Register("PenaltyType", typeof(int), typeof(PenaltyGameSetBehavior), new PropertyMetadata((int)default(PenaltyType)));
 
         [Category("Galmezo"), DisplayName("PenaltyType")]
         public int PenaltyType
