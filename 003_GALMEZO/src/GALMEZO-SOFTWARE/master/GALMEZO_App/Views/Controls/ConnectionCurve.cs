@@ -18,14 +18,14 @@ namespace GALMEZO.Views.Controls
             get { return (Point)GetValue(firstTangentPointProperty); }
             set { SetValue(firstTangentPointProperty, value); }
         }
-        public static readonly DependencyProperty firstTangentPointProperty = DependencyProperty.Register("firstTangentPointProperty", typeof(Point), typeof(ConnectionCurve), new PropertyMetadata());
+        public static readonly DependencyProperty firstTangentPointProperty = DependencyProperty.Register("firstTangentPoint", typeof(Point), typeof(ConnectionCurve), new PropertyMetadata());
 
         public Point secondTangentPoint
         {
             get { return (Point)GetValue(secondTangentPointProperty); }
             set { SetValue(secondTangentPointProperty, value); }
         }
-        public static readonly DependencyProperty secondTangentPointProperty = DependencyProperty.Register("secondTangentPointProperty", typeof(Point), typeof(ConnectionCurve), new PropertyMetadata());
+        public static readonly DependencyProperty secondTangentPointProperty = DependencyProperty.Register("secondTangentPoint", typeof(Point), typeof(ConnectionCurve), new PropertyMetadata());
 
         public Point endPoint
         {
