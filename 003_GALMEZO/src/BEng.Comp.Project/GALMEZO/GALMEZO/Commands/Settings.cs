@@ -506,14 +506,14 @@ namespace GALMEZO.Commands
 
                             Thread.Sleep(1000);
 
-                            if (Directory.Exists(ConfigurationSettings.ApplicationDataFolder))
-                                Directory.Delete(ConfigurationSettings.ApplicationDataFolder, true);
-
-                            Directory.CreateDirectory(ConfigurationSettings.ApplicationDataFolder);
-
                             using (FileStream fs = new FileStream(dlg.FileName, FileMode.Open))
                             using (ZipArchive arch = new ZipArchive(fs, ZipArchiveMode.Read))
                             {
+                                if (Directory.Exists(ConfigurationSettings.ApplicationDataFolder))
+                                    Directory.Delete(ConfigurationSettings.ApplicationDataFolder, true);
+
+                                Directory.CreateDirectory(ConfigurationSettings.ApplicationDataFolder);
+
                                 await Task.Run(() =>
                                 {
                                     arch.ExtractToDirectory(ConfigurationSettings.ApplicationDataFolder);
@@ -619,12 +619,15 @@ namespace GALMEZO.Commands
             {
                 var path = System.IO.Path.Combine(ConfigurationSettings.ApplicationDataFolder, "Scripts");
 
-                if (Directory.Exists(path))
-                    Directory.Delete(path, true);
+                using (ZipArchive arch = ZipFile.OpenRead(filePath))
+                {
+                    if (Directory.Exists(path))
+                        Directory.Delete(path, true);
 
-                Directory.CreateDirectory(path);
+                    Directory.CreateDirectory(path);
 
-                ZipFile.ExtractToDirectory(filePath, path);
+                    arch.ExtractToDirectory(path);
+                }
 
                 RestartWindow.Show(Resources.messageImport);
             }
@@ -739,12 +742,14 @@ namespace GALMEZO.Commands
 
                     Thread.Sleep(1000);
 
-                    if (File.Exists(dbFile))
-                        File.Delete(dbFile);
-
                     using (FileStream fs = new FileStream(filePath, FileMode.Open))
                     using (ZipArchive arch = new ZipArchive(fs, ZipArchiveMode.Read))
+                    {
+                        if (File.Exists(dbFile))
+                            File.Delete(dbFile);
+
                         arch.ExtractToDirectory(ConfigurationSettings.ApplicationDataFolder);
+                    }
                 }
                 finally
                 {
