@@ -4,6 +4,7 @@ using System.Data.SQLite;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
 using GALMEZO.Database;
 using Xunit;
 
@@ -72,6 +73,19 @@ namespace GALMEZO.Tests
                 Assert.Contains("PenaltyCount", players.Keys);
                 Assert.Equal("100", gamesets["Volume"]);
                 Assert.Equal("1", gamesets["IsHandSensorEnabled"]);
+            }
+        }
+
+        [Fact]
+        public async Task AMigrationWhoseStatementsFailFails()
+        {
+            // a database without the Players and Gamesets tables
+            using (var connection = new SQLiteConnection($"Data Source={Path.Combine(folder, "empty.sqlite")};"))
+            {
+                connection.Open();
+                foreach (var migration in new IMigration[] { new Migration1(), new Migration2() })
+                    using (var transaction = connection.BeginTransaction())
+                        await Assert.ThrowsAsync<SQLiteException>(() => migration.upAsync(connection, transaction));
             }
         }
     }

@@ -18,7 +18,7 @@ namespace GALMEZO.Database
 
                 progress?.Invoke(new Tuple<double, String>(1, null));
             }
-            catch (Exception ex) { }
+            catch { xLog.LogMethod(this, nameof(upAsync)); throw; }
         }
 
         protected Task AlterGameSets(SQLiteConnection connection, SQLiteTransaction transaction)
