@@ -1,4 +1,5 @@
 using static GALMEZO.Commands.Settings;
+using BaseExtentionLibrary;
 using GALMEZO.Properties;
 using System;
 using System.Collections.Generic;
@@ -58,6 +59,8 @@ namespace GALMEZO
 			}
 			catch (Exception)
             {
+				xLog.LogMethod(this, nameof(Restore));
+				throw;
 			}
 		}
 	}
