@@ -138,7 +138,7 @@ namespace GALMEZO.Views.Pages
 					{
 						if (idx >= Users.Count)
 							idx--;
-						SelectedUser = Users[idx];
+						SelectedUser = Users.ElementAtOrDefault(idx);
 					}
 				}
 				catch
