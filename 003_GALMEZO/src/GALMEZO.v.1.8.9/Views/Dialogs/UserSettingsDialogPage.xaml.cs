@@ -406,11 +406,11 @@ namespace GALMEZO.Views.Dialogs
             {
                 get
                 {
-                    return stateFrom(P_Settings_Appearance, P_Settings_Listing, P_Settings_Scenarios_Reset, P_Settings_Sounds, P_Settings_Dashboards, P_Settings_Application_Update);
+                    return stateFrom(P_Settings_Appearance, P_Settings_Listing, P_Settings_Scenarios_Reset, P_Settings_Sounds, P_Settings_Dashboards, P_Settings_Application_Update, P_Settings_Dhcp_On_Off, P_Settings_Dhcp_Edit, P_Settings_Recovery, P_Settings_Sharing);
                 }
                 set
                 {
-                    P_Settings_Appearance = P_Settings_Listing = P_Settings_Scenarios_Reset = P_Settings_Sounds = P_Settings_Dashboards = P_Settings_Application_Update = value.Value;
+                    P_Settings_Appearance = P_Settings_Listing = P_Settings_Scenarios_Reset = P_Settings_Sounds = P_Settings_Dashboards = P_Settings_Application_Update = P_Settings_Dhcp_On_Off = P_Settings_Dhcp_Edit = P_Settings_Recovery = P_Settings_Sharing = value.Value;
                 }
             }
             private bool _p_Settings_Appearance = false;
