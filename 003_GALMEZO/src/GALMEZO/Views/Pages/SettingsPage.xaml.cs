@@ -440,7 +440,7 @@ namespace GALMEZO.Views.Pages
             private TaskCompletionSource<bool> tcsCheckerDone;
 
             public  bool IsUpdateAvailable => CurrentVersion < AvailableVersion;
-            public  bool IsUpdateAvailableForDownload => string.IsNullOrWhiteSpace( FilePath );
+            public  bool IsUpdateAvailableForDownload => !string.IsNullOrWhiteSpace( FilePath );
 
             public static ApplicationUpdator Instance { get; protected set; } = new ApplicationUpdator();
 
