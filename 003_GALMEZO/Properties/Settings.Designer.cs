@@ -229,5 +229,14 @@ namespace GALMEZO.Properties {
                 return ((int)(this["FeedbackSmtpPort"]));
             }
         }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("")]
+        public string FeedbackSmtpPassword {
+            get {
+                return ((string)(this["FeedbackSmtpPassword"]));
+            }
+        }
     }
 }

@@ -818,7 +818,7 @@ namespace GALMEZO.Commands
                         Host = Properties.Settings.Default.FeedbackSmtpHost,
                         Port = Properties.Settings.Default.FeedbackSmtpPort,
                         EnableSsl = true,
-                        Credentials = new NetworkCredential(fromAddress, "<SMTP_PASSWORD>")
+                        Credentials = new NetworkCredential(fromAddress, Properties.Settings.Default.FeedbackSmtpPassword)
                     };
 
                     smtp.Send(m);
