@@ -117,7 +117,10 @@ namespace GALMEZO.Database
             {
                 if (!(Thread.CurrentPrincipal as GalmezoPrincipal).Identity.validateUser(validationPassword))
                     return false;
-                PasswordHash = ComputeHash(password);
+                var salt = new Byte[16];
+                using (var random = RandomNumberGenerator.Create())
+                    random.GetBytes(salt);
+                PasswordHash = ComputeHash(password, salt);
                 return true;
             }
             catch { xLog.LogMethod(this, nameof(setPassword)); throw; }
@@ -132,11 +135,12 @@ namespace GALMEZO.Database
         {
             try
             {
-                return PasswordHash?.Equals(ComputeHash(password)) ?? true;
+                return PasswordHash?.Equals(ComputeHash(password, PasswordHash.Contains(":") ? Convert.FromBase64String(PasswordHash.Split(':')[0]) : null)) ?? true;
             }
             catch { xLog.LogMethod(this, nameof(validateUser)); throw; }
         }
-        static String ComputeHash(SecureString password)
+        // with a salt: "salt:hash" by PBKDF2; without: the plain SHA-512 hash that passwords set before were kept as
+        static String ComputeHash(SecureString password, Byte[] salt)
         {
             try
             {
@@ -161,7 +165,10 @@ namespace GALMEZO.Database
                     Marshal.ZeroFreeGlobalAllocUnicode(ptr);
                 }
 
-                return Convert.ToBase64String(new SHA512Managed().ComputeHash(plainTextBytes));
+                if (salt == null)
+                    return Convert.ToBase64String(new SHA512Managed().ComputeHash(plainTextBytes));
+                using (var pbkdf2 = new Rfc2898DeriveBytes(plainTextBytes, salt, 210000, HashAlgorithmName.SHA512))
+                    return Convert.ToBase64String(salt) + ":" + Convert.ToBase64String(pbkdf2.GetBytes(64));
             }
             catch { xLog.LogMethod(typeof(User), nameof(ComputeHash)); throw; }
         }
