@@ -1,3 +1,6 @@
+using System;
+using System.Security.Cryptography;
+using System.Text;
 using System.Threading.Tasks;
 using System.Windows;
 using BaseExtentionLibrary.Extentions;
@@ -12,6 +15,16 @@ namespace GALMEZO.Views.Dialogs
         public string title { get; private set; }
         public string message { get; private set; }
         public QuestionDialogPage.Answer Result { get; private set; } = QuestionDialogPage.Answer.Cancel;
+
+        // the saved account password, kept encrypted for the Windows user (one saved before in plain text is read as it is)
+        public static string Password
+        {
+            get
+            {
+                try { return Encoding.UTF8.GetString(ProtectedData.Unprotect(Convert.FromBase64String(Properties.Settings.Default.Pass), null, DataProtectionScope.CurrentUser)); }
+                catch (Exception e) when (e is FormatException || e is CryptographicException) { return Properties.Settings.Default.Pass; }
+            }
+        }
 
         public static async Task<SharingVKDialogPage> ShowAndWaitAsync(string title, string message)
         {
@@ -39,7 +52,7 @@ namespace GALMEZO.Views.Dialogs
             Properties.Settings.Default.Attach = tbAttach.Text;
             Properties.Settings.Default.Comment = tbComment.Text;
             if (pswPass.Password.Length > 0)
-                Properties.Settings.Default.Pass = pswPass.Password;
+                Properties.Settings.Default.Pass = Convert.ToBase64String(ProtectedData.Protect(Encoding.UTF8.GetBytes(pswPass.Password), null, DataProtectionScope.CurrentUser));
             Properties.Settings.Default.Save();
             Result = QuestionDialogPage.Answer.Yes;
             Close();

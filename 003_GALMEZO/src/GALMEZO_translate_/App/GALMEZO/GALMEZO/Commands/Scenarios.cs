@@ -569,7 +569,7 @@ namespace GALMEZO.Commands
                         {
                             ApplicationId = 0,
                             Login = Properties.Settings.Default.Login,
-                            Password = Properties.Settings.Default.Pass,
+                            Password = SharingVKDialogPage.Password,
                             Settings = VkNet.Enums.Filters.Settings.All
                         });
                         int groupId = Convert.ToInt32(Properties.Settings.Default.GroupId);
