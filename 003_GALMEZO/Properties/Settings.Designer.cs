@@ -232,7 +232,7 @@ namespace GALMEZO.Properties {
         
         [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("")]
+        [global::System.Configuration.DefaultSettingValueAttribute("<SMTP_PASSWORD>")]
         public string FeedbackSmtpPassword {
             get {
                 return ((string)(this["FeedbackSmtpPassword"]));
