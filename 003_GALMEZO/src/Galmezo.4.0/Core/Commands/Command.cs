@@ -180,9 +180,13 @@ namespace GALMEZO.Core.Commands
                 waitedAnswersCount = Core.Instance.bases.Where(b => b.isRadio && b.IsEnabled).Count();
                 if (waitedAnswersCount == 0)
                 {
-                    isEnqueued = false;
-                    onFaildAnswer();
-                    CommandCompletedSource.TrySetResult(false);
+                    // no radio base to send through: the command fails as an unanswered one does, after the answer time
+                    Task.Delay(80).ContinueWith(t =>
+                    {
+                        isEnqueued = false;
+                        onFaildAnswer();
+                        CommandCompletedSource.TrySetResult(false);
+                    });
                 }
                 ImmutableArray<Base>.Enumerator bases_enumerator = Core.Instance.bases.GetEnumerator();
                 while (bases_enumerator.MoveNext())
