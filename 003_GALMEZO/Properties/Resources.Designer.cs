@@ -902,6 +902,11 @@ namespace GALMEZO.Properties {
                 return ResourceManager.GetString("messageImport", resourceCulture);
             }
         }
+        public static string messageImportFailed {
+            get {
+                return ResourceManager.GetString("messageImportFailed", resourceCulture);
+            }
+        }
         public static string messageLanguage {
             get {
                 return ResourceManager.GetString("messageLanguage", resourceCulture);

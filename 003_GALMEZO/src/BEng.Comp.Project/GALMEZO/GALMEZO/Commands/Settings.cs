@@ -490,6 +490,7 @@ namespace GALMEZO.Commands
                     var result = dlg.ShowDialog();
 
                     WaitWindow wait = null;
+                    var imported = false;
 
                     if (result == true)
                     {
@@ -519,12 +520,13 @@ namespace GALMEZO.Commands
                                     arch.ExtractToDirectory(ConfigurationSettings.ApplicationDataFolder);
                                 });
                             }
+                            imported = true;
                         }
                         finally
                         {
                             wait.Close();
 
-                            RestartWindow.Show(Resources.messageImport);
+                            RestartWindow.Show(imported ? Resources.messageImport : Resources.messageImportFailed);
                         }
                     }
                 }
@@ -731,6 +733,7 @@ namespace GALMEZO.Commands
 
             public static void Restore(String filePath)
             {
+                var imported = false;
                 try
                 {
                     var dbFile = System.IO.Path.Combine(ConfigurationSettings.ApplicationDataFolder, "db.sqlite");
@@ -750,10 +753,11 @@ namespace GALMEZO.Commands
 
                         arch.ExtractToDirectory(ConfigurationSettings.ApplicationDataFolder);
                     }
+                    imported = true;
                 }
                 finally
                 {
-                    RestartWindow.Show(Resources.messageImport);
+                    RestartWindow.Show(imported ? Resources.messageImport : Resources.messageImportFailed);
                 }
             }
         }
