@@ -26,9 +26,9 @@ namespace GALMEZO.Core.Scripts
             {
                 await Task.Run(() =>
                 {
-                    foreach (var game in getTargets(inputs))
+                    foreach (var gameSet in getTargets(inputs))
                     {
-                        game.addToRating(paramValue.paramValue, GameSet.ScoreAction.Hit);
+                        gameSet.addToRating(paramValue.paramValue, GameSet.ScoreAction.Hit);
                     }
                 }, cancellationToken);
             }

@@ -77,8 +77,8 @@ namespace GALMEZO.Core.Scripts
                     }
                 }
 
-                string SensorFullPath = element.GetAttribute("target");
-                target = ITargetExtension.ITargetFromPath(eventExecutor, SensorFullPath);
+                string targetPath = element.GetAttribute("target");
+                target = ITargetExtension.ITargetFromPath(eventExecutor, targetPath);
             }
             catch
             {

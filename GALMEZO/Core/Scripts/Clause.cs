@@ -34,13 +34,13 @@ namespace GALMEZO.Core.Scripts
         {
             try
             {
-                var f = firstArgument.resolve(inputs);
-                var p = secondArgument.resolve(inputs);
+                var first = firstArgument.resolve(inputs);
+                var second = secondArgument.resolve(inputs);
 
-                if ((f is null) || (p is null))
+                if ((first is null) || (second is null))
                     return false;
 
-                var cmpResult = ((IComparable)f).CompareTo(p);
+                var cmpResult = ((IComparable)first).CompareTo(second);
                 var passRequirement = false;
                 switch (operand)
                 {

@@ -1243,16 +1243,16 @@ namespace GALMEZO.Core.Scripts
         {
             try
             {
-                var idsAUL = _gameSets.Select(g => g.currentPlayerId).Concat(teams.SelectMany(t => t.AULs).Select(a => a.ID)).ToList();
+                var usedIds = _gameSets.Select(g => g.currentPlayerId).Concat(teams.SelectMany(t => t.AULs).Select(a => a.ID)).ToList();
                 foreach(GameSet d in gameSets)
                 {
                     d.MoveToTeam(team);
                     for(byte i = 0; i < AUL_START_ID; i++)
                     {
-                        if(!idsAUL.Contains(i))
+                        if(!usedIds.Contains(i))
                         {
                             d.currentPlayerId = i;
-                            idsAUL.Add(i);
+                            usedIds.Add(i);
                             break;
                         }
                     }
