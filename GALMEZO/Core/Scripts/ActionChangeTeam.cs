@@ -25,7 +25,7 @@ namespace GALMEZO.Core.Scripts
         {
             try
             {
-                var newTeam = paramTeam.paramValue.resolve(inputs) as Team;
+                var newTeam = paramTeam.paramValue.resolve(inputs);
                 var selectedGameSets = getTargets(inputs);
                 var localTasks = new List<Task>();
                 foreach (GameSet gameSet in selectedGameSets)

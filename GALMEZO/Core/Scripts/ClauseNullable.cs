@@ -119,7 +119,7 @@ namespace GALMEZO.Core.Scripts
                 secondArgument = ITargetExtension.ITargetFromPath<Target<T>>(eventExecutor, element.GetAttribute(nameof(secondArgument)));
                 operand = (Operand)Enum.Parse(typeof(Operand),element.GetAttribute(nameof(operand)));
                 nextClause = null;
-                var clauseElement = (XmlElement)element["nextClause"];
+                var clauseElement = element["nextClause"];
                 if(clauseElement != null)
                 {
                     var type = Type.GetType(clauseElement.GetAttribute(nameof(Type.AssemblyQualifiedName)));

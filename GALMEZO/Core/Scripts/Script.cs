@@ -175,7 +175,7 @@ namespace GALMEZO.Core.Scripts
                             a.Tag = 0;
                     }
                     foreach(GameSet d in core.gameSets)
-                        (d as ITag).Tag = 0;
+                        d.Tag = 0;
 
                     _leader = null;
                     _teamLeader = null;
@@ -652,7 +652,7 @@ namespace GALMEZO.Core.Scripts
             get
             {
                 if(state == ScriptState.ssPlaying)
-                    return (double)(_savedRoundTime - roundTime).TotalMilliseconds / _savedRoundTime.TotalMilliseconds * 100;
+                    return (_savedRoundTime - roundTime).TotalMilliseconds / _savedRoundTime.TotalMilliseconds * 100;
                 return 0;
             }
         }

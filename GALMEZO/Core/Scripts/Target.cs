@@ -144,7 +144,7 @@ namespace GALMEZO.Core.Scripts
                         .GetConstructor(new Type[] { typeof(CustomIEnumerableTarget<>).MakeGenericType(target2.GetValueType()) })
                         .Invoke(new object[] { target2 }) as IValueAsTargetParam;
                     valueTargetFromSelectedByTagTarget.Value = int.Parse(value);
-                    target = (T)valueTargetFromSelectedByTagTarget as T;
+                    target = (T)valueTargetFromSelectedByTagTarget;
                 }
                 else target = (T)targetByPath(eventExecutor, Path);
                 return target;
