@@ -58,8 +58,7 @@ namespace GALMEZO.Core.Scripts
         {
             try
             {
-                string SERIALIZATION_VERSION_name = "SERIALIZATION_VERSION";
-                double loadedSerVersion = double.Parse(element.GetAttribute(SERIALIZATION_VERSION_name), CultureInfo.InvariantCulture);
+                double loadedSerVersion = double.Parse(element.GetAttribute("SERIALIZATION_VERSION"), CultureInfo.InvariantCulture);
                 Comment = element.GetAttribute("Comment");
                 foreach (XmlElement parameter in element["Parameters"])
                 {

@@ -695,8 +695,7 @@ namespace GALMEZO.Core.Scripts
                 return ScriptGroup.Templates;
             }
 
-            int team = teamsCount;
-            return ScriptGroup.ByTeams(team);
+            return ScriptGroup.ByTeams(teamsCount);
         }
 
         private ImmutableArray<Team> _teams = ImmutableArray<Team>.Empty;
@@ -1419,8 +1418,7 @@ namespace GALMEZO.Core.Scripts
                         byte? idx = dev.getSoundByType(Sound.EventType.Countdown);
                         if(idx.HasValue)
                         {
-                            PlaySoundCommand c = new PlaySoundCommand(dev, idx.Value);
-                            commands.Add(c);
+                            commands.Add(new PlaySoundCommand(dev, idx.Value));
                         }
                     }
                     await Task.WhenAll(commands.Select(c => c.Enqueue())).ConfigureAwait(false);

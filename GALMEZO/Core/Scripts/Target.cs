@@ -433,7 +433,7 @@ namespace GALMEZO.Core.Scripts
         {
             get
             {
-                return _count == null ? (_count = new NumericTarget(this, (i) => { var temp = resolve(i); return temp?.Count(); })) : _count;
+                return _count == null ? (_count = new NumericTarget(this, (i) => resolve(i)?.Count())) : _count;
             }
         }
         public RandomTarget<T> random
