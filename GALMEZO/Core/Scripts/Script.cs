@@ -1222,7 +1222,7 @@ namespace GALMEZO.Core.Scripts
                     currentId++;
                 }
 
-                currentId = 56;
+                currentId = AUL_START_ID;
 
                 foreach(AULInGame a in teams.SelectMany(t => t.AULs).Where(t => !t.CanMakeDamage))
                 {
