@@ -29,7 +29,7 @@ namespace GALMEZO.Views
             set
             {
                 this._core = value;
-                ((INotifyPropertyChanged)this).NotifyPropertyChanged(PropertyChanged, nameof(core));
+                this.NotifyPropertyChanged(PropertyChanged, nameof(core));
             }
         }
 
@@ -42,7 +42,7 @@ namespace GALMEZO.Views
             set
             {
                 ratings = value;
-                ((INotifyPropertyChanged)this).NotifyPropertyChanged(PropertyChanged, nameof(Ratings));
+                this.NotifyPropertyChanged(PropertyChanged, nameof(Ratings));
             }
         }
 
@@ -75,7 +75,7 @@ namespace GALMEZO.Views
             protected set
             {
                 _leftTeam = value;
-                ((INotifyPropertyChanged)this).NotifyPropertyChanged(PropertyChanged, nameof(LeftTeam));
+                this.NotifyPropertyChanged(PropertyChanged, nameof(LeftTeam));
             }
         }
 
@@ -86,7 +86,7 @@ namespace GALMEZO.Views
             protected set
             {
                 _rightTeam = value;
-                ((INotifyPropertyChanged)this).NotifyPropertyChanged(PropertyChanged, nameof(RightTeam));
+                this.NotifyPropertyChanged(PropertyChanged, nameof(RightTeam));
             }
         }
 
@@ -97,7 +97,7 @@ namespace GALMEZO.Views
             protected set
             {
                 _leftRunAnimation = value;
-                ((INotifyPropertyChanged)this).NotifyPropertyChanged(PropertyChanged, nameof(LeftRunAnimation));
+                this.NotifyPropertyChanged(PropertyChanged, nameof(LeftRunAnimation));
             }
         }
 
@@ -108,7 +108,7 @@ namespace GALMEZO.Views
             protected set
             {
                 _rightRunAnimation = value;
-                ((INotifyPropertyChanged)this).NotifyPropertyChanged(PropertyChanged, nameof(RightRunAnimation));
+                this.NotifyPropertyChanged(PropertyChanged, nameof(RightRunAnimation));
             }
         }
 
@@ -126,7 +126,7 @@ namespace GALMEZO.Views
                 }
                 this.Ratings = ratings.Items;
                 ratingAnimation = value;
-                ((INotifyPropertyChanged)this).NotifyPropertyChanged(PropertyChanged, nameof(RatingAnimation));
+                this.NotifyPropertyChanged(PropertyChanged, nameof(RatingAnimation));
             }
         }
 
