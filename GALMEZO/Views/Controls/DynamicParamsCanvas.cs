@@ -17,12 +17,12 @@ namespace GALMEZO.Views.Controls
             parent.VerticalAlignment = VerticalAlignment.Center;
             parent.Margin = new Thickness(10, 10, 0, 0);
 
-            Ellipse pen = new Ellipse();
-            pen.Fill = new SolidColorBrush(Color.FromRgb(173, 173, 173));
-            pen.Width = pen.Height = 5;
-            Canvas.SetLeft(pen, start.X - 2.5);
-            Canvas.SetTop(pen, start.Y - 2.5);
-            parent.Children.Add(pen);
+            Ellipse circle = new Ellipse();
+            circle.Fill = new SolidColorBrush(Color.FromRgb(173, 173, 173));
+            circle.Width = circle.Height = 5;
+            Canvas.SetLeft(circle, start.X - 2.5);
+            Canvas.SetTop(circle, start.Y - 2.5);
+            parent.Children.Add(circle);
 
             ConnectionCurve connectionCurve = new ConnectionCurve();
             connectionCurve.Margin = new Thickness(0, 3, 0, 0);
@@ -32,12 +32,12 @@ namespace GALMEZO.Views.Controls
             connectionCurve.secondTangentPoint= new Point((connectionCurve.startPoint.X + connectionCurve.endPoint.X) / 2, connectionCurve.endPoint.Y);
             parent.Children.Add(connectionCurve);
 
-            pen = new Ellipse();
-            pen.Fill = new SolidColorBrush(Color.FromRgb(173, 173, 173));
-            pen.Width = pen.Height = 5;
-            Canvas.SetLeft(pen, end.X - 2.5);
-            Canvas.SetTop(pen, end.Y - 2.5);
-            parent.Children.Add(pen);
+            circle = new Ellipse();
+            circle.Fill = new SolidColorBrush(Color.FromRgb(173, 173, 173));
+            circle.Width = circle.Height = 5;
+            Canvas.SetLeft(circle, end.X - 2.5);
+            Canvas.SetTop(circle, end.Y - 2.5);
+            parent.Children.Add(circle);
             return parent;
         }
 

@@ -167,12 +167,12 @@ namespace GALMEZO.Views.Controls
 
         internal virtual StackPanel addLink(Point start, Point end)
         {
-            ConnectionCurve translateCurve = new ConnectionCurve();
-            translateCurve.startPoint = start;
-            translateCurve.endPoint = end;
-            translateCurve.firstTangentPoint = new Point((translateCurve.startPoint.X + translateCurve.endPoint.X) / 2, translateCurve.startPoint.Y);
-            translateCurve.secondTangentPoint = new Point((translateCurve.startPoint.X + translateCurve.endPoint.X) / 2, translateCurve.endPoint.Y);
-            Children.Add(translateCurve);
+            ConnectionCurve connectionCurve = new ConnectionCurve();
+            connectionCurve.startPoint = start;
+            connectionCurve.endPoint = end;
+            connectionCurve.firstTangentPoint = new Point((connectionCurve.startPoint.X + connectionCurve.endPoint.X) / 2, connectionCurve.startPoint.Y);
+            connectionCurve.secondTangentPoint = new Point((connectionCurve.startPoint.X + connectionCurve.endPoint.X) / 2, connectionCurve.endPoint.Y);
+            Children.Add(connectionCurve);
 
             Ellipse circle = new Ellipse();
             circle.Fill = new SolidColorBrush(Color.FromRgb(0xad, 0xad, 0xad));
