@@ -25,21 +25,21 @@ namespace GALMEZO.Views.Controls
 
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            Parameter parameters = value as Parameter;
-            Action action = parameters.action;
+            Parameter scriptParameter = value as Parameter;
+            Action action = scriptParameter.action;
             string result = string.Empty;
-            if (parameters == action.paramDelay)
+            if (scriptParameter == action.paramDelay)
             {
                 result = Resources.script_parameter_delay;
             }
-            else if (parameters == action.paramRepeat)
+            else if (scriptParameter == action.paramRepeat)
             {
                 result = Resources.script_parameter_repeat;
             }
             else if (action is ActionAddRating)
             {
                 ActionAddRating targetAction = action as ActionAddRating;
-                if (parameters == targetAction.paramValue)
+                if (scriptParameter == targetAction.paramValue)
                 {
                     result = Resources.script_parameter_rating;
                 }
@@ -47,7 +47,7 @@ namespace GALMEZO.Views.Controls
             else if (action is ActionChangeTeam)
             {
                 ActionChangeTeam targetAction = action as ActionChangeTeam;
-                if (parameters == targetAction.paramTeam)
+                if (scriptParameter == targetAction.paramTeam)
                 {
                     result = Resources.script_parameter_team;
                 }
@@ -55,63 +55,63 @@ namespace GALMEZO.Views.Controls
             else if (action is ActionGameSettings)
             {
                 ActionGameSettings targetAction = action as ActionGameSettings;
-                if (parameters == targetAction.paramColor)
+                if (scriptParameter == targetAction.paramColor)
                 {
                     result = Resources.script_parameter_teamColor;
                 }
-                else if (parameters == targetAction.paramColorFrequency)
+                else if (scriptParameter == targetAction.paramColorFrequency)
                 {
                     result = Resources.script_parameter_frequency;
                 }
-                else if (parameters == targetAction.paramColorDamaged)
+                else if (scriptParameter == targetAction.paramColorDamaged)
                 {
                     result = Resources.script_parameter_damagedColor;
                 }
-                else if (parameters == targetAction.paramColorDamagedFrequency)
+                else if (scriptParameter == targetAction.paramColorDamagedFrequency)
                 {
                     result = Resources.script_parameter_damagedFrequency;
                 }
-                else if (parameters == targetAction.paramColorDeath)
+                else if (scriptParameter == targetAction.paramColorDeath)
                 {
                     result = Resources.script_parameter_deathColor;
                 }
-                else if (parameters == targetAction.paramColorDeathFrequency)
+                else if (scriptParameter == targetAction.paramColorDeathFrequency)
                 {
                     result = Resources.script_parameter_deathFrequency;
                 }
-                else if (parameters == targetAction.paramTimeUnbreakable)
+                else if (scriptParameter == targetAction.paramTimeUnbreakable)
                 {
                     result = Resources.script_parameter_timeUnbreakable;
                 }
-                else if (parameters == targetAction.paramTimeBetweenShots)
+                else if (scriptParameter == targetAction.paramTimeBetweenShots)
                 {
                     result = Resources.script_parameter_timeBetweenShots;
                 }
-                else if (parameters == targetAction.paramHealthPoints)
+                else if (scriptParameter == targetAction.paramHealthPoints)
                 {
                     result = Resources.script_parameter_healthPoints;
                 }
-                else if (parameters == targetAction.paramTimeRevival)
+                else if (scriptParameter == targetAction.paramTimeRevival)
                 {
                     result = Resources.script_parameter_timeRevival;
                 }
-                else if (parameters == targetAction.paramTimeShock)
+                else if (scriptParameter == targetAction.paramTimeShock)
                 {
                     result = Resources.script_parameter_timeShock;
                 }
-                else if (parameters == targetAction.paramDamageFromEnemyLeft)
+                else if (scriptParameter == targetAction.paramDamageFromEnemyLeft)
                 {
                     result = Resources.script_parameter_damageFromEnemyLeft;
                 }
-                else if (parameters == targetAction.paramDamageFromEnemyRight)
+                else if (scriptParameter == targetAction.paramDamageFromEnemyRight)
                 {
                     result = Resources.script_parameter_damageFromEnemyRight;
                 }
-                else if (parameters == targetAction.paramDamageFromEnemyBack)
+                else if (scriptParameter == targetAction.paramDamageFromEnemyBack)
                 {
                     result = Resources.script_parameter_damageFromEnemyBack;
                 }
-                else if (parameters == targetAction.paramDamageFromEnemyBlaster)
+                else if (scriptParameter == targetAction.paramDamageFromEnemyBlaster)
                 {
                     result = Resources.script_parameter_damageFromEnemyBlaster;
                 }
@@ -119,7 +119,7 @@ namespace GALMEZO.Views.Controls
             else if (action is ActionRoundStart)
             {
                 ActionRoundStart targetAction = action as ActionRoundStart;
-                if (parameters == targetAction.paramSoundNumber)
+                if (scriptParameter == targetAction.paramSoundNumber)
                 {
                     result = Resources.script_parameter_soundEventType;
                 }
@@ -127,7 +127,7 @@ namespace GALMEZO.Views.Controls
             else if (action is ActionRoundStop)
             {
                 ActionRoundStop targetAction = action as ActionRoundStop;
-                if (parameters == targetAction.paramSoundNumber)
+                if (scriptParameter == targetAction.paramSoundNumber)
                 {
                     result = Resources.script_parameter_soundEventType;
                 }
@@ -135,15 +135,15 @@ namespace GALMEZO.Views.Controls
             else if (action is ActionStopGame)
             {
                 ActionStopGame targetAction = action as ActionStopGame;
-                if (parameters == targetAction.paramColor)
+                if (scriptParameter == targetAction.paramColor)
                 {
                     result = Resources.script_parameter_teamColor_stop;
                 }
-                else if (parameters == targetAction.paramColorFrequency)
+                else if (scriptParameter == targetAction.paramColorFrequency)
                 {
                     result = Resources.script_parameter_frequency_stop;
                 }
-                else if (parameters == targetAction.paramGlowTime)
+                else if (scriptParameter == targetAction.paramGlowTime)
                 {
                     result = Resources.script_parameter_glowTime;
                 }
@@ -151,7 +151,7 @@ namespace GALMEZO.Views.Controls
             else if (action is ActionAULSendIrData)
             {
                 ActionAULSendIrData targetAction = action as ActionAULSendIrData;
-                if (parameters == targetAction.paramIrPower)
+                if (scriptParameter == targetAction.paramIrPower)
                 {
                     result = Resources.aul_parameter_IrPower;
                 }
@@ -159,39 +159,39 @@ namespace GALMEZO.Views.Controls
             else if (action is ActionAULSettings)
             {
                 ActionAULSettings targetAction = action as ActionAULSettings;
-                if (parameters == targetAction.paramRGBColor)
+                if (scriptParameter == targetAction.paramRGBColor)
                 {
                     result = Resources.aul_parameter_RGBColor;
                 }
-                else if (parameters == targetAction.paramRGBBrightness)
+                else if (scriptParameter == targetAction.paramRGBBrightness)
                 {
                     result = Resources.aul_parameter_RGBBrightness;
                 }
-                else if (parameters == targetAction.paramRGBFrequency)
+                else if (scriptParameter == targetAction.paramRGBFrequency)
                 {
                     result = Resources.aul_parameter_RGBFrequency;
                 }
-                else if (parameters == targetAction.paramFirstOutputState)
+                else if (scriptParameter == targetAction.paramFirstOutputState)
                 {
                     result = Resources.aul_parameter_FirstOutputState;
                 }
-                else if (parameters == targetAction.paramSecondOutputState)
+                else if (scriptParameter == targetAction.paramSecondOutputState)
                 {
                     result = Resources.aul_parameter_SecondOutputState;
                 }
-                else if (parameters == targetAction.paramThirdOutputState)
+                else if (scriptParameter == targetAction.paramThirdOutputState)
                 {
                     result = Resources.aul_parameter_ThirdOutputState;
                 }
-                else if (parameters == targetAction.paramFourthOutputState)
+                else if (scriptParameter == targetAction.paramFourthOutputState)
                 {
                     result = Resources.aul_parameter_FourthOutputState;
                 }
-                else if (parameters == targetAction.paramSound)
+                else if (scriptParameter == targetAction.paramSound)
                 {
                     result = Resources.aul_parameter_Sound;
                 }
-                else if (parameters == targetAction.paramSoundVolume)
+                else if (scriptParameter == targetAction.paramSoundVolume)
                 {
                     result = Resources.aul_parameter_SoundVolume;
                 }
@@ -199,15 +199,15 @@ namespace GALMEZO.Views.Controls
             else if (action is ActionAULTryBeDamaged)
             {
                 ActionAULTryBeDamaged targetAction = action as ActionAULTryBeDamaged;
-                if (parameters == targetAction.paramDamage)
+                if (scriptParameter == targetAction.paramDamage)
                 {
                     result = Resources.aul_parameter_Damage;
                 }
-                else if (parameters == targetAction.paramTimeUnbreakable)
+                else if (scriptParameter == targetAction.paramTimeUnbreakable)
                 {
                     result = Resources.script_parameter_timeUnbreakable;
                 }
-                else if (parameters == targetAction.paramKiller)
+                else if (scriptParameter == targetAction.paramKiller)
                 {
                     result = Resources.aul_parameter_Killer;
                 }
@@ -215,7 +215,7 @@ namespace GALMEZO.Views.Controls
             else if (action is ActionAULRestoreHealth)
             {
                 ActionAULRestoreHealth targetAction = action as ActionAULRestoreHealth;
-                if (parameters == targetAction.paramValue)
+                if (scriptParameter == targetAction.paramValue)
                 {
                     result = Resources.aul_parameter_addValue;
                 }
@@ -223,15 +223,15 @@ namespace GALMEZO.Views.Controls
             else if (action is ActionPlaySound)
             {
                 ActionPlaySound targetAction = action as ActionPlaySound;
-                if (parameters == targetAction.paramSoundType)
+                if (scriptParameter == targetAction.paramSoundType)
                 {
                     result = Resources.script_parameter_soundType;
                 }
-                else if (parameters == targetAction.paramVolume)
+                else if (scriptParameter == targetAction.paramVolume)
                 {
                     result = Resources.script_parameter_soundVolume;
                 }
-                else if (parameters == targetAction.paramSound)
+                else if (scriptParameter == targetAction.paramSound)
                 {
                     result = Resources.script_parameter_soundFile;
                 }
@@ -239,7 +239,7 @@ namespace GALMEZO.Views.Controls
             else if (action is ActionEnergizerSetValue)
             {
                 ActionEnergizerSetValue targetAction = action as ActionEnergizerSetValue;
-                if (parameters == targetAction.paramScaleValue)
+                if (scriptParameter == targetAction.paramScaleValue)
                 {
                     result = Resources.energiser_parameter_scaleValue;
                 }
@@ -247,7 +247,7 @@ namespace GALMEZO.Views.Controls
             else if (action is ActionEnergizerAddValue)
             {
                 ActionEnergizerAddValue targetAction = action as ActionEnergizerAddValue;
-                if (parameters == targetAction.paramAddValue)
+                if (scriptParameter == targetAction.paramAddValue)
                 {
                     result = Resources.energiser_parameter_addValue;
                 }
@@ -255,7 +255,7 @@ namespace GALMEZO.Views.Controls
             else if (action is ActionSetTag)
             {
                 ActionSetTag targetAction = action as ActionSetTag;
-                if (parameters == targetAction.paramTag)
+                if (scriptParameter == targetAction.paramTag)
                 {
                     result = Resources.itag_parameter_tag;
                 }
@@ -266,11 +266,11 @@ namespace GALMEZO.Views.Controls
             else if (action is ActionCounterSetValue)
             {
                 ActionCounterSetValue targetAction = action as ActionCounterSetValue;
-                if (parameters == targetAction.paramCounter)
+                if (scriptParameter == targetAction.paramCounter)
                 {
                     result = Resources.counter_parameter_counter;
                 }
-                else if (parameters == targetAction.paramValue)
+                else if (scriptParameter == targetAction.paramValue)
                 {
                     result = Resources.counter_parameter_value;
                 }
@@ -278,11 +278,11 @@ namespace GALMEZO.Views.Controls
             else if (action is ActionCounterAddValue)
             {
                 ActionCounterAddValue targetAction = action as ActionCounterAddValue;
-                if (parameters == targetAction.paramCounter)
+                if (scriptParameter == targetAction.paramCounter)
                 {
                     result = Resources.counter_parameter_counter;
                 }
-                else if (parameters == targetAction.paramValue)
+                else if (scriptParameter == targetAction.paramValue)
                 {
                     result = Resources.counter_parameter_value;
                 }
@@ -290,7 +290,7 @@ namespace GALMEZO.Views.Controls
             else if (action is ActionCounterRun)
             {
                 ActionCounterRun targetAction = action as ActionCounterRun;
-                if (parameters == targetAction.paramCounter)
+                if (scriptParameter == targetAction.paramCounter)
                 {
                     result = Resources.counter_parameter_counter;
                 }
@@ -298,7 +298,7 @@ namespace GALMEZO.Views.Controls
             else if (action is ActionCounterStop)
             {
                 ActionCounterStop targetAction = action as ActionCounterStop;
-                if (parameters == targetAction.paramCounter)
+                if (scriptParameter == targetAction.paramCounter)
                 {
                     result = Resources.counter_parameter_counter;
                 }
@@ -306,7 +306,7 @@ namespace GALMEZO.Views.Controls
             else if (action is ActionCounterSwitch)
             {
                 ActionCounterSwitch targetAction = action as ActionCounterSwitch;
-                if (parameters == targetAction.paramCounter)
+                if (scriptParameter == targetAction.paramCounter)
                 {
                     result = Resources.counter_parameter_counter;
                 }
