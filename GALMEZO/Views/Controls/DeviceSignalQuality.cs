@@ -69,14 +69,14 @@ namespace GALMEZO.Views.Controls
         private void updateVisualState()
         {
             var qvalue = Quality;
-            var str = "Zero";
-            if (qvalue > 80) str = "Range80_100";
-            else if (qvalue > 60) str = "Range60_80";
-            else if (qvalue > 40) str = "Range40_60";
-            else if (qvalue > 20) str = "Range20_40";
-            else if (qvalue > 0) str = "Range0_20";
+            var state = "Zero";
+            if (qvalue > 80) state = "Range80_100";
+            else if (qvalue > 60) state = "Range60_80";
+            else if (qvalue > 40) state = "Range40_60";
+            else if (qvalue > 20) state = "Range20_40";
+            else if (qvalue > 0) state = "Range0_20";
 
-            VisualStateManager.GoToState(this, str, true);
+            VisualStateManager.GoToState(this, state, true);
         }
     }
 }

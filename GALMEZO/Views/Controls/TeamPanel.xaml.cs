@@ -57,10 +57,10 @@ namespace GALMEZO.Views.Controls
         private int GetNextId(ListView list, ref TextBox textbox)
         {
             int nextId = -1;
-            var textBox = Keyboard.FocusedElement;
-            if (textBox != null && (textBox as Control).Name == "PART_TextBox") {
-                textbox = textBox as TextBox;
-                var set = (textBox as Control).DataContext as GameSet;
+            var focusedElement = Keyboard.FocusedElement;
+            if (focusedElement != null && (focusedElement as Control).Name == "PART_TextBox") {
+                textbox = focusedElement as TextBox;
+                var set = (focusedElement as Control).DataContext as GameSet;
                 for (int i = 0; i < list.Items.Count; i++) {
                     if (list.Items[i] as GameSet == set && i < list.Items.Count - 1) {
                         nextId = (list.Items[i + 1] as GameSet).ID;
