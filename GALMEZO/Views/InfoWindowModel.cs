@@ -135,15 +135,15 @@ namespace GALMEZO.Views
             try
             {
                 this._core = core;
-                var builder1 = ImmutableArray.CreateBuilder<GameSetWrapper>();
-                var builder2 = ImmutableArray.CreateBuilder<GameSetWrapper>();
+                var leftBuilder = ImmutableArray.CreateBuilder<GameSetWrapper>();
+                var rightBuilder = ImmutableArray.CreateBuilder<GameSetWrapper>();
                 for (int i = 0; i < 10; i++)
                 {
-                    builder1.Add(new GameSetWrapper());
-                    builder2.Add(new GameSetWrapper());
+                    leftBuilder.Add(new GameSetWrapper());
+                    rightBuilder.Add(new GameSetWrapper());
                 }
-                LeftPartGameSet = builder1.ToImmutableArray();
-                RightPartGameSet = builder2.ToImmutableArray();
+                LeftPartGameSet = leftBuilder.ToImmutableArray();
+                RightPartGameSet = rightBuilder.ToImmutableArray();
                 timer = new Timer(onTimer, null, 0, Timeout.Infinite);
             }
             catch
@@ -233,20 +233,20 @@ namespace GALMEZO.Views
                 var gamesetsTeam3 = core.selectedScript.teams[2].devices;
                 var gamesetsTeam4 = core.selectedScript.teams[3].devices;
 
-                int c = core.selectedScript.teamsCount;
+                int teamsCount = core.selectedScript.teamsCount;
                 if (GlobalSettings.Instance.ShowRaiting)
                 {
-                    if (currentRating < c)
+                    if (currentRating < teamsCount)
                     {
                         RatingAnimation = false;
                     }
-                    if (currentRating == c)
+                    if (currentRating == teamsCount)
                     {
                         RatingAnimation = true;
                         LeftRunAnimation = false;
                         RightRunAnimation = false;
                     }
-                    if (currentRating == c * 2)
+                    if (currentRating == teamsCount * 2)
                     {
                         RatingAnimation = false;
                     }
@@ -402,7 +402,7 @@ namespace GALMEZO.Views
                 timer = new Timer(onTimer, null, GlobalSettings.Instance.InfoWindowUpdatePeriod * 1000, Timeout.Infinite);
                 if (GlobalSettings.Instance.ShowRaiting)
                 {
-                    if (currentRating < c * 2)
+                    if (currentRating < teamsCount * 2)
                     {
                         currentRating++;
                     }
