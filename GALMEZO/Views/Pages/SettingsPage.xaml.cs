@@ -202,15 +202,15 @@ namespace GALMEZO.Views.Pages
                     if (WaveOuts != null && WaveOuts.Count > 0) {
                         var name = GlobalSettings.Instance.WaveOutName;
                         var guid = GlobalSettings.Instance.WaveOutProductGuid;
-                        var model = WaveOuts.First();
+                        var waveOut = WaveOuts.First();
                         if (!string.IsNullOrWhiteSpace( name ) && WaveOuts.Any( p => p.Value.ProductName.Equals( name ) )) {
-                            model = WaveOuts.First( p => p.Value.ProductName.Equals( name ) );
+                            waveOut = WaveOuts.First( p => p.Value.ProductName.Equals( name ) );
                         }
                         else if (WaveOuts.Any( p => p.Value.ProductGuid.Equals( guid ) )) {
-                            model = WaveOuts.First( p => p.Value.ProductGuid.Equals( guid ) );
+                            waveOut = WaveOuts.First( p => p.Value.ProductGuid.Equals( guid ) );
                         }
 
-                        WaveOutForArena = model;
+                        WaveOutForArena = waveOut;
                     }
 
                     var screenNumber = 1;
