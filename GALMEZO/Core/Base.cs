@@ -1,4 +1,3 @@
-// These frame layouts are this program's own, written from its callers (the first commit holds no device description).
 using System;
 using System.Collections.Concurrent;
 using System.ComponentModel;
