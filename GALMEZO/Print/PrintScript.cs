@@ -464,7 +464,7 @@ namespace GALMEZO.Print
 
                 var values = new List<IList<string>>();
                 int d = 1;
-                var xxx = new int[7];
+                var teamTotals = new int[7];
                 foreach (var pl in players)
                 {
                     values.Add(new List<string>() {
@@ -478,13 +478,13 @@ namespace GALMEZO.Print
                         pl.Captures.ToString(),
                         pl.Penalty.ToString()
                     });
-                    xxx[0]+= pl.Rating;
-                    xxx[1]+= pl.Shoots;
-                    xxx[2]+= pl.Hits;
-                    xxx[3]+= pl.Accuracy;
-                    xxx[4]+= pl.Frags;
-                    xxx[5]+= pl.DeathsCount;
-                    xxx[6]+= pl.Captures;
+                    teamTotals[0]+= pl.Rating;
+                    teamTotals[1]+= pl.Shoots;
+                    teamTotals[2]+= pl.Hits;
+                    teamTotals[3]+= pl.Accuracy;
+                    teamTotals[4]+= pl.Frags;
+                    teamTotals[5]+= pl.DeathsCount;
+                    teamTotals[6]+= pl.Captures;
                     if (pl == ratings.Warrior.Player) { best[1] = d; }
                     if (pl == ratings.ShootsLeader.Player) { best[2] = d; }
                     if (pl == ratings.HitsLeader.Player) { best[3] = d; }
@@ -498,7 +498,7 @@ namespace GALMEZO.Print
 
                 for (int i = 0; i < 7; i++)
                 {
-                    model.Nums[n, i] = xxx[i].ToString();
+                    model.Nums[n, i] = teamTotals[i].ToString();
                 }
 
                 return
