@@ -515,9 +515,9 @@ namespace GALMEZO.Core.Devices
 			try
 			{
 				foreach (var team in team.script.teams)
-					foreach (var aUl in team.AULs)
-						if (aUl.ID == Id)
-							return aUl;
+					foreach (var aulInGame in team.AULs)
+						if (aulInGame.ID == Id)
+							return aulInGame;
 				return null;
 			}
             catch { xLog.LogMethod(this); throw; }
