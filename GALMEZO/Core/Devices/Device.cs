@@ -409,7 +409,7 @@ namespace GALMEZO.Core.Devices {
             try {
                 int globalStepsCount = (data.Length + 28 - 1) / 280;
                 double progressStep = 1.0 / globalStepsCount / 2;
-                double progress2 = 0.0;
+                double progressDone = 0.0;
 
                 uint controlData = data.ToUInt32LittleEndian(0);
 
@@ -427,7 +427,7 @@ namespace GALMEZO.Core.Devices {
                     var currentValue = checkCommand.ReadData.ToUInt32LittleEndian(0);
 
                     if (currentValue != controlData) {
-                        progress2 = 0;
+                        progressDone = 0;
                         address = 0;
                     }
 
@@ -436,7 +436,7 @@ namespace GALMEZO.Core.Devices {
                         commands.Add(new RamWriteCommand(this, address, data.Skip(address).Take(28).ToArray()));
                         address += 28;
                     }
-                    progress?.Report(progress2 += progressStep);
+                    progress?.Report(progressDone += progressStep);
 
                     PacketCommand command;
                     do {
@@ -444,7 +444,7 @@ namespace GALMEZO.Core.Devices {
                         command = new PacketCommand(this, commands.ToArray());
                         await command.Enqueue();
                     } while (!command.isSuccessful);
-                    progress?.Report(progress2 += progressStep);
+                    progress?.Report(progressDone += progressStep);
                 }
             }
             catch {
