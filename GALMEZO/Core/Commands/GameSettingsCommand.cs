@@ -39,16 +39,16 @@ namespace GALMEZO.Core.Commands
                 byte[] color100 = BitConverterEx.GetBytesLittleEndian(colorByBrightness(gameSet.settings.color100, device.brightness) | ((byte)gameSet.settings.color100Frequency << 12));
                 byte[] colorDeath = BitConverterEx.GetBytesLittleEndian(colorByBrightness(gameSet.settings.colorDeath, device.brightness) | ((byte)gameSet.settings.colorDeathFrequency << 12));
                 byte[] colorDamaged = BitConverterEx.GetBytesLittleEndian(colorByBrightness(gameSet.settings.colorDamaged, device.brightness) | ((byte)gameSet.settings.colorDamagedFrequency << 12));
-                byte _3 = (byte)(((byte)gameSet.settings.timeUnbreakable << 4) | (byte)gameSet.settings.timeBetweenShots);
-                byte _4 = (byte)(((byte)gameSet.settings.healthPoints << 6) | (byte)gameSet.settings.timeRevival);
-                byte[] _6LSB = BitConverterEx.GetBytesLittleEndian(
+                byte unbreakableAndShotTimes = (byte)(((byte)gameSet.settings.timeUnbreakable << 4) | (byte)gameSet.settings.timeBetweenShots);
+                byte healthAndRevival = (byte)(((byte)gameSet.settings.healthPoints << 6) | (byte)gameSet.settings.timeRevival);
+                byte[] damages = BitConverterEx.GetBytesLittleEndian(
                     (ushort)(((byte)gameSet.settings.damageFromEnemyLeft << 12) |
                     ((byte)gameSet.settings.damageFromEnemyRight << 8) |
                     ((byte)gameSet.settings.damageFromEnemyBack << 4) |
                     ((byte)gameSet.settings.damageFromEnemyBlaster)));
-                byte _7 = 0;
-                if (!gameSet.settings.isZoneUsed) _7 |= 0x01;
-                if (!gameSet.isHandSensorEnabled) _7 |= 0x02;
+                byte flags = 0;
+                if (!gameSet.settings.isZoneUsed) flags |= 0x01;
+                if (!gameSet.isHandSensorEnabled) flags |= 0x02;
 
                 return new byte[] {
                 color100[0], color100[1],
@@ -58,14 +58,14 @@ namespace GALMEZO.Core.Commands
                 color100[0], color100[1],
                 colorDeath[0], colorDeath[1],
                 colorDamaged[0], colorDamaged[1],
-                _3,
-                _4,
+                unbreakableAndShotTimes,
+                healthAndRevival,
                 gameSet.currentPlayerId,
                 gameSet.team.teamNumber,
                 (byte)(gameSet.settings.isFriendlyFireEnabled ? 0x01 : 0x00),
-                _6LSB[0], _6LSB[1],
+                damages[0], damages[1],
                 (byte)gameSet.settings.timeShock,
-                _7
+                flags
             };
             }
             catch
