@@ -62,9 +62,9 @@ namespace GALMEZO.Core.Commands
         {
             try
             {
-                byte count = (byte)(device.volume * 31 / 100);
-                count = (byte)(count | ((byte)(powerTable[device.power] << 5)));
-                return (new byte[] { count, vibroPattern, firePattern, timeIgnoreNoRadio }).Concat(soundList);
+                byte volumeAndPower = (byte)(device.volume * 31 / 100);
+                volumeAndPower = (byte)(volumeAndPower | ((byte)(powerTable[device.power] << 5)));
+                return (new byte[] { volumeAndPower, vibroPattern, firePattern, timeIgnoreNoRadio }).Concat(soundList);
             }
             catch
             {
