@@ -51,10 +51,10 @@ namespace GALMEZO.Core.Commands
         {
             try
             {
-                byte btcnt = data[0];
+                byte count = data[0];
                 ushort firstEvent = BitConverterEx.ToUInt16LittleEndian(data, 1);
 
-                (this.device as GameSet).lastEventId = (ushort)(firstEvent + btcnt);
+                (this.device as GameSet).lastEventId = (ushort)(firstEvent + count);
 
                 for (int i = 3; i < data.Length; i++)
                 {
