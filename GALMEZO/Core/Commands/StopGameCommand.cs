@@ -32,8 +32,8 @@ namespace GALMEZO.Core.Commands
         {
             try
             {
-                var colorByte = GameSettingsCommand.colorByBrightness(color, Brightness.HasValue ? Brightness.Value : device.brightness);
-                var colorBytes = BitConverterEx.GetBytesLittleEndian(colorByte | ((byte)(frequency) << 12));
+                var colorValue = GameSettingsCommand.colorByBrightness(color, Brightness.HasValue ? Brightness.Value : device.brightness);
+                var colorBytes = BitConverterEx.GetBytesLittleEndian(colorValue | ((byte)(frequency) << 12));
                 return new byte[] { colorBytes[0], colorBytes[1], this.glowTime };
             }
             catch
