@@ -25,8 +25,7 @@ namespace GALMEZO.Core.Commands
         {
             try
             {
-                byte cmd = (byte)(0x80 | SoundNumber);
-                return new byte[] { cmd };
+                return new byte[] { (byte)(0x80 | SoundNumber) };
             }
             catch
             {

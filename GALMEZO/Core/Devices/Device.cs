@@ -244,8 +244,7 @@ namespace GALMEZO.Core.Devices {
                     }
 
                     //Проверяем был ли хоть какой-то сигнал за все интервалы видимости
-                    var intervalCounter = visibleInPeriods.Any(v => v);
-                    _lastIsOn = intervalCounter;
+                    _lastIsOn = visibleInPeriods.Any(v => v);
 
                     //Если интервал видимости закончился, то сбрасываем прошивку
                     if (!_lastIsOn) {
