@@ -253,7 +253,7 @@ namespace GALMEZO.Core.Devices
             try
             {
                 if (playerId == ID) return;
-                if (playerId >= 56) return;
+                if (playerId >= Script.AUL_START_ID) return;
                 
                 var player = Game.gameSets.FirstOrDefault(g => g.currentPlayerId == playerId);
                 Game.onPlayerHitAul(player, this);

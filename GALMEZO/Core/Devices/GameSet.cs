@@ -526,7 +526,7 @@ namespace GALMEZO.Core.Devices
         {
 			try
 			{
-				if (playerId >= 56)
+				if (playerId >= Scripts.Script.AUL_START_ID)
 				{
 					var aul = FindAulInGameById(playerId);
 					aul?.NotifySuccessHit(this);
