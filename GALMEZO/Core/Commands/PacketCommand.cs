@@ -96,7 +96,7 @@ namespace GALMEZO.Core.Commands
                 else
                 {
                     if (!isBroadcast && useRetry)
-                        if (wasRetried++ < 20)
+                        if (wasRetried++ < RETRY_COUNT_DEFAULT)
                             if (device.radioBase != null)
                             {
                                 device.radioBase.enqueueCommand(this);
