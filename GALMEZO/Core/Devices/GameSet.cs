@@ -515,9 +515,9 @@ namespace GALMEZO.Core.Devices
 			try
 			{
 				foreach (var team in team.script.teams)
-					foreach (var aUl in team.AULs)
-						if (aUl.ID == Id)
-							return aUl;
+					foreach (var aulInGame in team.AULs)
+						if (aulInGame.ID == Id)
+							return aulInGame;
 				return null;
 			}
             catch { xLog.LogMethod(this); throw; }
@@ -526,7 +526,7 @@ namespace GALMEZO.Core.Devices
         {
 			try
 			{
-				if (playerId >= 56)
+				if (playerId >= Scripts.Script.AUL_START_ID)
 				{
 					var aul = FindAulInGameById(playerId);
 					aul?.NotifySuccessHit(this);
