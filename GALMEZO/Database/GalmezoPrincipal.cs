@@ -13,9 +13,9 @@ namespace GALMEZO.Database
     public class GalmezoPrincipal : IPrincipal, INotifyPropertyChanged
     {
         User _identity;
-        public static User CurrentUser1;
+        public static User CurrentUser;
         public User Identity
-        { get { return _identity ?? AnonymousUser.Instance; } set { _identity = value; CurrentUser1 = value; NotifyPropertyChanged(nameof(Identity)); } }
+        { get { return _identity ?? AnonymousUser.Instance; } set { _identity = value; CurrentUser = value; NotifyPropertyChanged(nameof(Identity)); } }
         IIdentity IPrincipal.Identity { get { return Identity; } }
         public event PropertyChangedEventHandler PropertyChanged;
         bool IPrincipal.IsInRole(string role)
