@@ -18,7 +18,7 @@ namespace GALMEZO
         private static object locker = new object();
         private static GlobalSettings _Instance = null;
         public static bool IsOnlyEnglishVersion { get; set; } = false;
-        private bool restore = false;
+        private bool abort = false;
         private bool dhcpOn = false;
         public static GlobalSettings Instance
         {
@@ -71,10 +71,10 @@ namespace GALMEZO
         }
         public bool Abort
         {
-            get { return restore; }
+            get { return abort; }
             set
             {
-                restore = value;
+                abort = value;
             }
         }
 
