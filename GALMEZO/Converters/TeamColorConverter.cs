@@ -12,14 +12,14 @@ namespace GALMEZO.Converters {
 			TeamColor? tc = value as TeamColor?;
 			if(tc == null) return new SolidColorBrush(Color.FromRgb(255, 255, 255));
 
-			double b = ((ushort)tc & 15) * 25.5;
+			double r = ((ushort)tc & 15) * 25.5;
 			double g = (((ushort)tc & 240) >> 4) * 25.5;
-			double r = (((ushort)tc & 3840) >> 8) * 25.5;
+			double b = (((ushort)tc & 3840) >> 8) * 25.5;
 
 			if(parameter != null) {
-				return new SolidColorBrush(Color.FromArgb((byte)(255 * int.Parse(parameter.ToString()) / 100), (byte)b, (byte)g, (byte)r));
+				return new SolidColorBrush(Color.FromArgb((byte)(255 * int.Parse(parameter.ToString()) / 100), (byte)r, (byte)g, (byte)b));
 			} else {
-				return new SolidColorBrush(Color.FromRgb((byte)b, (byte)g, (byte)r));
+				return new SolidColorBrush(Color.FromRgb((byte)r, (byte)g, (byte)b));
 			}
 		}
 
