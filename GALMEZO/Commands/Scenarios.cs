@@ -29,7 +29,7 @@ namespace GALMEZO.Commands
         public static Scenarios.GamebaseEditCommand GamebaseEdit { get { return Scenarios.GamebaseEditCommand.Instance; } }
         public static Scenarios.GamebaseRemoveCommand GamebaseRemove { get { return Scenarios.GamebaseRemoveCommand.Instance; } }
         public static Scenarios.PrintGameCommand PrintGame { get { return Scenarios.PrintGameCommand.Instance; } }
-        public static Scenarios.SharingFacebookGameCommand Sharing1Game { get { return Scenarios.SharingFacebookGameCommand.Instance; } }
+        public static Scenarios.SharingFacebookGameCommand SharingFacebookGame { get { return Scenarios.SharingFacebookGameCommand.Instance; } }
         public static Scenarios.SharingVKCommand SharingVK { get { return Scenarios.SharingVKCommand.Instance; } }
         public static Scenarios.ClearNamesCommand ClearGameSetNames { get { return Scenarios.ClearNamesCommand.Instance; } }
         public static Scenarios.DynamycEditCommand DynamycEdit { get { return Scenarios.DynamycEditCommand.Instance; } }
