@@ -166,7 +166,7 @@ namespace GALMEZO.Commands
                             parameter.reloadAsync(100, cancellationTokenSource.Token);
 
                             var devs = Core.Core.Instance.devices;
-                            var newDevice = devs[(int)dialog.newNumber.Value];
+                            var newDevice = devs[dialog.newNumber.Value];
                             while (!newDevice.isOn)
                             {
                                 await Task.Delay(100);
