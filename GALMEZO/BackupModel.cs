@@ -89,9 +89,7 @@ namespace GALMEZO
 			var scriptsBackupItems = scripsFiles.Select(f =>
 				new RegularDatabaseBackupItem(RegularDatabaseBackupItemType.Scenarios, f, File.GetCreationTime(f)));
 
-			var backupItems = databaseBackupItems.Concat(scriptsBackupItems).OrderByDescending(i => i.CreateDatetime).ToList();
-
-			this.Items = backupItems;
+			this.Items = databaseBackupItems.Concat(scriptsBackupItems).OrderByDescending(i => i.CreateDatetime).ToList();
 		}
 
 		private string GetOrCreateBackupDirectory()

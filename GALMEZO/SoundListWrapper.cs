@@ -48,8 +48,7 @@ namespace GALMEZO
         {
             get
             {
-               int CommonDuration =  (int)Math.Ceiling(SoundList.Sum(s => s.Duration));
-                return CommonDuration;
+                return (int)Math.Ceiling(SoundList.Sum(s => s.Duration));
             }
         }
 
