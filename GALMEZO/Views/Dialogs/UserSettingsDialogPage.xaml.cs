@@ -555,7 +555,7 @@ namespace GALMEZO.Views.Dialogs
                 var selectedPermission = User.Permissions.FirstOrDefault(p => p.PermissionGuid.Equals(permission));
                 if (selectedPermission != null)
                     return selectedPermission.IsEnabled;
-                return User.UserId == 0;
+                return User.IsAdmin;
             }
 
             private void changePermission(string permission, bool isEnabled)
