@@ -33,9 +33,9 @@ namespace GALMEZO.Core.Scripts
         private string _name, _nameen, _nameru;
         private int _order;
 
-        private string _shortInfo, _shortInfo1;
-        private string _fullInfo, _fullInfo1;
-        private string _optionsInfo, _optionsInfo1;
+        private string _shortInfo, _shortInfoOtherLanguage;
+        private string _fullInfo, _fullInfoOtherLanguage;
+        private string _optionsInfo, _optionsInfoOtherLanguage;
 
         private double _cost;
         private long _timeToStartInSec;
@@ -99,7 +99,7 @@ namespace GALMEZO.Core.Scripts
             r._dynamics = default(ImmutableArray<Parameter>);
             r._events = default(ImmutableArray<CustomEventExecutor>);
             r._fullInfo = _fullInfo;
-            r._fullInfo1 = _fullInfo1;
+            r._fullInfoOtherLanguage = _fullInfoOtherLanguage;
             r.gameInDb = gameInDb;
             r._gameSets = ImmutableArray.ToImmutableArray(clonedGameSets);
             r.IsCorrupted = IsCorrupted;
@@ -112,7 +112,7 @@ namespace GALMEZO.Core.Scripts
             r._nameen = _nameen;
             r._nameru = _nameru;
             r._optionsInfo = _optionsInfo;
-            r._optionsInfo1 = _optionsInfo1;
+            r._optionsInfoOtherLanguage = _optionsInfoOtherLanguage;
             r._order = _order;
             r._penalty = _penalty;
             r._random = _random;
@@ -120,7 +120,7 @@ namespace GALMEZO.Core.Scripts
             r._savedRoundTime = _savedRoundTime;
             r._savedTimeToStart = _savedTimeToStart;
             r._shortInfo = _shortInfo;
-            r._shortInfo1 = _shortInfo1;
+            r._shortInfoOtherLanguage = _shortInfoOtherLanguage;
             r._state = _state;
             if(_teamLeader != null)
                 r._teamLeader = clonedTeams.FirstOrDefault(t => t.teamNumber == _teamLeader.teamNumber);
@@ -527,13 +527,13 @@ namespace GALMEZO.Core.Scripts
             }
         }
 
-        public string ShortInfo1
+        public string ShortInfoOtherLanguage
         {
-            get => _shortInfo1;
+            get => _shortInfoOtherLanguage;
             set
             {
-                _shortInfo1 = value;
-                this.NotifyPropertyChanged(PropertyChanged, nameof(ShortInfo1));
+                _shortInfoOtherLanguage = value;
+                this.NotifyPropertyChanged(PropertyChanged, nameof(ShortInfoOtherLanguage));
             }
         }
 
@@ -547,13 +547,13 @@ namespace GALMEZO.Core.Scripts
             }
         }
 
-        public string FullInfo1
+        public string FullInfoOtherLanguage
         {
-            get => _fullInfo1;
+            get => _fullInfoOtherLanguage;
             set
             {
-                _fullInfo1 = value;
-                this.NotifyPropertyChanged(PropertyChanged, nameof(FullInfo1));
+                _fullInfoOtherLanguage = value;
+                this.NotifyPropertyChanged(PropertyChanged, nameof(FullInfoOtherLanguage));
             }
         }
 
@@ -567,13 +567,13 @@ namespace GALMEZO.Core.Scripts
             }
         }
 
-        public string OptionsInfo1
+        public string OptionsInfoOtherLanguage
         {
-            get => _optionsInfo1;
+            get => _optionsInfoOtherLanguage;
             set
             {
-                _optionsInfo1 = value;
-                this.NotifyPropertyChanged(PropertyChanged, nameof(OptionsInfo1));
+                _optionsInfoOtherLanguage = value;
+                this.NotifyPropertyChanged(PropertyChanged, nameof(OptionsInfoOtherLanguage));
             }
         }
         public double Cost
@@ -822,23 +822,23 @@ namespace GALMEZO.Core.Scripts
                 var information = element.OwnerDocument.CreateElement("Information");
                 element.AppendChild(information);
                 XmlElement pr = element.OwnerDocument.CreateElement("Short");
-                pr.InnerText = locale == "ru" ? ShortInfo1 : ShortInfo;
+                pr.InnerText = locale == "ru" ? ShortInfoOtherLanguage : ShortInfo;
                 information.AppendChild(pr);
                 pr = element.OwnerDocument.CreateElement("Full");
-                pr.InnerText = locale == "ru" ? FullInfo1 : FullInfo;
+                pr.InnerText = locale == "ru" ? FullInfoOtherLanguage : FullInfo;
                 information.AppendChild(pr);
                 pr = element.OwnerDocument.CreateElement("Options");
-                pr.InnerText = locale == "ru" ? OptionsInfo1 : OptionsInfo;
+                pr.InnerText = locale == "ru" ? OptionsInfoOtherLanguage : OptionsInfo;
                 information.AppendChild(pr);
 
                 pr = element.OwnerDocument.CreateElement("Short-ru");
-                pr.InnerText = locale == "ru" ? ShortInfo : ShortInfo1;
+                pr.InnerText = locale == "ru" ? ShortInfo : ShortInfoOtherLanguage;
                 information.AppendChild(pr);
                 pr = element.OwnerDocument.CreateElement("Full-ru");
-                pr.InnerText = locale == "ru" ? FullInfo : FullInfo1;
+                pr.InnerText = locale == "ru" ? FullInfo : FullInfoOtherLanguage;
                 information.AppendChild(pr);
                 pr = element.OwnerDocument.CreateElement("Options-ru");
-                pr.InnerText = locale == "ru" ? OptionsInfo : OptionsInfo1;
+                pr.InnerText = locale == "ru" ? OptionsInfo : OptionsInfoOtherLanguage;
                 information.AppendChild(pr);
 
                 var counters = element.OwnerDocument.CreateElement("Counters");
@@ -969,33 +969,33 @@ namespace GALMEZO.Core.Scripts
                             {
                                 if(infonode.Name == "Short")
                                 {
-                                    if(locale == "ru") ShortInfo1 = infonode.InnerText;
+                                    if(locale == "ru") ShortInfoOtherLanguage = infonode.InnerText;
                                     else ShortInfo = infonode.InnerText;
                                 }
                                 else if(infonode.Name == "Full")
                                 {
-                                    if(locale == "ru") FullInfo1 = infonode.InnerText;
+                                    if(locale == "ru") FullInfoOtherLanguage = infonode.InnerText;
                                     else FullInfo = infonode.InnerText;
                                 }
                                 else if(infonode.Name == "Options")
                                 {
-                                    if(locale == "ru") OptionsInfo1 = infonode.InnerText;
+                                    if(locale == "ru") OptionsInfoOtherLanguage = infonode.InnerText;
                                     else OptionsInfo = infonode.InnerText;
                                 }
                                 else if(infonode.Name == "Short-ru")
                                 {
                                     if(locale == "ru") ShortInfo = infonode.InnerText;
-                                    else ShortInfo1 = infonode.InnerText;
+                                    else ShortInfoOtherLanguage = infonode.InnerText;
                                 }
                                 else if(infonode.Name == "Full-ru")
                                 {
                                     if(locale == "ru") FullInfo = infonode.InnerText;
-                                    else FullInfo1 = infonode.InnerText;
+                                    else FullInfoOtherLanguage = infonode.InnerText;
                                 }
                                 else if(infonode.Name == "Options-ru")
                                 {
                                     if(locale == "ru") OptionsInfo = infonode.InnerText;
-                                    else OptionsInfo1 = infonode.InnerText;
+                                    else OptionsInfoOtherLanguage = infonode.InnerText;
                                 }
                             }
                             break;
