@@ -70,6 +70,7 @@ namespace DocLibrary
                         }
                     }
                 }
+                center.Dispose();
 
                 if (model.TeamName[0] != null)
                 {

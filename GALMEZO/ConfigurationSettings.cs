@@ -295,7 +295,7 @@ namespace GALMEZO
             rootNode.AppendChild(soundsNode);
             foreach (var sound in soundList)
             {
-                if (sound.FileInfo.Extension.Equals(".tmp"))
+                if (sound.FileInfo?.Extension.Equals(".tmp") == true)
                 {
                     var fileName = Path.Combine(SoundsFolder, $"{Guid.NewGuid().ToString()}.sound");
                     sound.FileInfo.CopyTo(fileName);
@@ -305,7 +305,7 @@ namespace GALMEZO
                 soundNode.SetAttribute("TypeOfEvent", sound.TypeOfEvent.ToString());
                 soundNode.SetAttribute("Number", sound.Number.ToString());
                 soundNode.SetAttribute("Name", sound.Name);
-                soundNode.SetAttribute("FileName", sound.FileInfo.Name);
+                soundNode.SetAttribute("FileName", sound.FileInfo?.Name);
                 soundNode.SetAttribute("UserFileName", sound.UserFileName);
                 soundsNode.AppendChild(soundNode);
             }

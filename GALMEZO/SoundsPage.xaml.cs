@@ -160,6 +160,8 @@ namespace GALMEZO
                 soxConvert.StartInfo = sox;
                 soxConvert.Start();
                 soxConvert.WaitForExit();
+                if (soxConvert.ExitCode != 0) tmpFileInfo.Delete();
+                soxConvert.Dispose();
                 return tmpFileInfo;
             }
             catch

@@ -167,7 +167,7 @@ namespace GALMEZO.Commands
 
                             var devs = Core.Core.Instance.devices;
                             var newDevice = devs[dialog.newNumber.Value];
-                            while (!newDevice.isOn)
+                            while (!newDevice.isOn && !progressDialog.CancellationToken.IsCancellationRequested)
                             {
                                 await Task.Delay(100);
                             }

@@ -582,6 +582,7 @@ namespace GALMEZO.Commands
                         var photos = api.Photo.SaveWallPhoto(Encoding.ASCII.GetString(responsePhoto));
 
                         byte[] responseDoc = wc.UploadFile(serverDoc.UploadUrl, file);
+                        wc.Dispose();
                         var docs = api.Docs.Save(Encoding.ASCII.GetString(responseDoc), Properties.Settings.Default.Attach, null);
 
                         var attachments = new List<VkNet.Model.Attachments.MediaAttachment>();

@@ -826,6 +826,8 @@ namespace GALMEZO.Commands
                     };
 
                     smtp.Send(m);
+                    smtp.Dispose();
+                    m.Dispose();
 
                     return true;
                 }

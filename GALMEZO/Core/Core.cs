@@ -161,7 +161,7 @@ namespace GALMEZO.Core
         this.adapters = new ObservableCollection<NetAdapter>();
         this.bases = ImmutableArray<Base>.Empty;
 
-        this.scripts = new ImmutableArray<Script>();
+        this.scripts = ImmutableArray<Script>.Empty;
         this._selectedScript = script;
 
         this.NotifyPropertyChanged(this.PropertyChanged, "selectedScript");
@@ -627,9 +627,9 @@ namespace GALMEZO.Core
     private void RunGameStartStopController()
     {
       _gameStartStopController = new GameStartStopController();
-      _gameStartStopController.SecondsLeftChanged += seconds => Dispatcher.CurrentDispatcher.Invoke(() => SecondsToEnableStartStop = seconds);
-      _gameStartStopController.CanStart += c => Dispatcher.CurrentDispatcher.Invoke(() => StartEnabled = c);
-      _gameStartStopController.CanStop += c => Dispatcher.CurrentDispatcher.Invoke(() => StopEnabled = c);
+      _gameStartStopController.SecondsLeftChanged += seconds => ApplicationEx.InvokeOnUIThread(() => SecondsToEnableStartStop = seconds);
+      _gameStartStopController.CanStart += c => ApplicationEx.InvokeOnUIThread(() => StartEnabled = c);
+      _gameStartStopController.CanStop += c => ApplicationEx.InvokeOnUIThread(() => StopEnabled = c);
     }
 
     public void GameSetsNumberChanged(List<GameSet> devices, bool added)

@@ -35,6 +35,7 @@ namespace GALMEZO.Core
                 commands.GetHashCode();
                 while (commands.Count > 0)
                 {
+                    cancellationToken?.ThrowIfCancellationRequested();
                     await Task.WhenAll(commands.Select(c => c.Enqueue()));
                     commands = commands.Where(c => !c.isSuccessful).ToList();
                 }

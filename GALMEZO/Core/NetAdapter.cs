@@ -480,7 +480,7 @@ namespace GALMEZO.Core
                         }
                     }
                 }
-                return idx >= 0;
+                return DhcpServer != null;
             }
             catch
             {
@@ -505,9 +505,10 @@ namespace GALMEZO.Core
                 DhcpServer = null;
                 return stsTask ?? true;
             }
-            catch (Exception)
+            catch (Exception x)
             {
-                return true;
+                xLog.LogException(x);
+                return false;
             }
             finally
             {

@@ -68,12 +68,13 @@ namespace GALMEZO.Database
                             var name = String.Format("gamesetName{0:D2}", i + 1);
                             var res = Properties.Resources.ResourceManager.GetString(name, Properties.Resources.Culture);
                             var text = "UPDATE Gamesets set DefaultName=@defaultName WHERE GamesetId=@gamesetId";
-                            Connection.ExecuteNonQueryAsync(text, null, new SQLiteParameter("@defaultName", res), new SQLiteParameter("@gamesetId", i));
+                            Connection.ExecuteNonQueryAsync(text, null, new SQLiteParameter("@defaultName", res), new SQLiteParameter("@gamesetId", i)).Wait();
                         }
                     }
                 }
                 catch (Exception ex)
                 {
+                    xLog.LogException(ex);
                 }
             }
             catch { xLog.LogMethod(this, ".ctor"); throw; }

@@ -275,6 +275,7 @@ namespace GALMEZO.Views
                             GlobalSettings.Instance.LicenceKey
                         }, Encoding.UTF8);
 
+                        System.IO.File.Delete(dialog.FileName);
                         System.IO.Compression.ZipFile.CreateFromDirectory(tmpDir, dialog.FileName);
 
                         StatusText.Text = Properties.Resources.errorWindow_Progress_SuccessSavingReport;

@@ -36,12 +36,14 @@ namespace GALMEZO.Views
         {
             if (e.PropertyName == nameof(Core.Core.state) && Core.Core.Instance.state == Core.Core.SystemState.Idle)
             {
+                Dispatcher.Invoke(() => (DataContext as InfoWindowModel).Close());
                 Dispatcher.Invoke(() => DataContext = new InfoWindowModel(new Core.Core(true, Core.Core.Instance.selectedScript.CloneAsStatistic())));
             }
         }
 
         private void Window_Closed(object sender, System.EventArgs e)
         {
+            (DataContext as InfoWindowModel).Close();
             if (type == SettingsPage.ScreenType.PreviousGame)
             {
                 Core.Core.Instance.PropertyChanged -= Core_PropertyChanged;

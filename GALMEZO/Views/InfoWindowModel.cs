@@ -217,6 +217,12 @@ namespace GALMEZO.Views
         }
 
         private Timer timer;
+        private bool closed;
+        public void Close()
+        {
+            closed = true;
+            timer?.Dispose();
+        }
         private byte currentCircleForLeft = 0;
         private byte currentCircleForRight = 0;
         private byte currentRating = 0;
@@ -224,7 +230,7 @@ namespace GALMEZO.Views
         {
             try
             {
-                timer.Dispose();
+                timer?.Dispose();
 
                 List<GameSet> left = new List<GameSet>();
                 List<GameSet> right = new List<GameSet>();
@@ -399,7 +405,7 @@ namespace GALMEZO.Views
                         }
                         break;
                 }
-                timer = new Timer(onTimer, null, GlobalSettings.Instance.InfoWindowUpdatePeriod * 1000, Timeout.Infinite);
+                if (!closed) timer = new Timer(onTimer, null, GlobalSettings.Instance.InfoWindowUpdatePeriod * 1000, Timeout.Infinite);
                 if (GlobalSettings.Instance.ShowRaiting)
                 {
                     if (currentRating < teamsCount * 2)

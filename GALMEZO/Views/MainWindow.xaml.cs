@@ -504,6 +504,7 @@ namespace GALMEZO.Views
 				preferences._windowLeftMax = Left;
 				preferences._windowState = WindowState;
 				preferences.Save();
+				Application.Current.DispatcherUnhandledException -= Current_DispatcherUnhandledException;
 
 			}
 			catch

@@ -158,7 +158,7 @@ namespace GALMEZO.Tests
             script.timeToStartInSec = 5;
             script.Penalty = 7;
             script.Order = 3;
-            script.roundTime = TimeSpan.FromMinutes(12);
+            script.roundTime = TimeSpan.FromSeconds(720.5);
             script.teams[1].Name = "Red team";
             script.teams[1].settings.color100 = TeamColor.red;
             script.teams[1].settings.healthPoints = HealthPoints.hp10;
@@ -193,7 +193,7 @@ namespace GALMEZO.Tests
             Assert.Equal(7, read.Penalty);
             Assert.Equal(3, read.Order);
             Assert.Equal(2.5, read.Cost);
-            Assert.Equal(TimeSpan.FromMinutes(12), read.roundTime);
+            Assert.Equal(TimeSpan.FromSeconds(720.5), read.roundTime);
             Assert.Equal(4, read.teams.Length);
             Assert.Equal("Red team", read.teams[1].Name);
             Assert.Equal(TeamColor.red, read.teams[1].settings.color100);
@@ -280,6 +280,25 @@ namespace GALMEZO.Tests
         }
 
         [Fact]
+        public void TeamsAndCountersCompareByTheirPlaceInTheScenario()
+        {
+            var script = newScript();
+            var first = script.createCounter("First");
+            var second = script.createCounter("Second");
+            var rule = new CounterValueChangedEventExecutor(script, script);
+            bool holds<T>(T left, Operand operand, T right) where T : class, IComparable =>
+                new ClauseNullable<T>(rule) { firstArgument = new ConstNullableValueTarget<T>(left, script), secondArgument = new ConstNullableValueTarget<T>(right, script), operand = operand }
+                    .resolve(new Dictionary<string, object>());
+
+            Assert.True(holds(script.teams[0], Operand.Less, script.teams[1]));
+            Assert.False(holds(script.teams[1], Operand.Less, script.teams[0]));
+            Assert.True(holds(script.teams[1], Operand.Greater, script.teams[0]));
+            Assert.True(holds(first, Operand.Less, second));
+            Assert.False(holds(second, Operand.LessOrEqual, first));
+            Assert.True(holds(second, Operand.Equal, second));
+        }
+
+        [Fact]
         public async Task ARuleWhoseClauseDoesNotHoldRunsNoAction()
         {
             var (script, goals, result) = scoring();
@@ -307,6 +326,10 @@ namespace GALMEZO.Tests
             counter.stop();
 
             Assert.Equal(Counter.CounterState.Stopped, counter.State);
+            Assert.Equal(8, counter.Value);
+
+            // a tick that was already due when the counter stopped adds nothing
+            typeof(Counter).GetMethod("onTimer", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(counter, new object[] { null });
             Assert.Equal(8, counter.Value);
             lock (changes)
                 Assert.Equal(new[] { Tuple.Create(0, 5), Tuple.Create(5, 7), Tuple.Create(7, 8) }, changes);

@@ -172,6 +172,14 @@ namespace GALMEZO.Tests
                     Assert.Equal(".sound", loaded[i].FileInfo.Extension);
                     Assert.Equal(data[i], File.ReadAllBytes(loaded[i].FileInfo.FullName));
                 }
+
+                // a sound whose file was missing when the list was loaded is saved and loaded again without a file
+                loaded[1].FileInfo = null;
+                ConfigurationSettings.Save(loaded);
+                var again = new SoundList();
+                Assert.True(ConfigurationSettings.Load(again));
+                Assert.Equal(loaded.Select(s => s.Name), again.Select(s => s.Name));
+                Assert.Null(again[1].FileInfo);
             }
             finally
             {

@@ -406,7 +406,7 @@ namespace GALMEZO.Core.Devices {
             }
 
             try {
-                int globalStepsCount = (data.Length + 28 - 1) / 280;
+                int globalStepsCount = (data.Length + 280 - 1) / 280;
                 double progressStep = 1.0 / globalStepsCount / 2;
                 double progressDone = 0.0;
 

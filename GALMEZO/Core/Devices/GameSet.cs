@@ -42,16 +42,17 @@ namespace GALMEZO.Core.Devices
 			try
 			{
 				if (id >= 64) throw new ArgumentException("id не может быть больше 63");
-				Core.Instance.PropertyChanged += (s, p) => 
-				{
-					if (p.PropertyName == nameof(Core.selectedScript)) NotifyPropertyChanged(nameof(team),nameof(settings)); 
-				};
+				Core.Instance.PropertyChanged += Core_PropertyChanged;
 			}
             catch { xLog.LogMethod(this); throw; }
         }
+        private void Core_PropertyChanged(object s, System.ComponentModel.PropertyChangedEventArgs p)
+        {
+            if (p.PropertyName == nameof(Core.selectedScript)) NotifyPropertyChanged(nameof(team),nameof(settings));
+        }
         public GameSet CloneAsStatistic(Scripts.Script clonedScript)
         {
-            return new GameSet(ID)
+            var clone = new GameSet(ID)
             {
                 shoots = this.shoots,
                 hits = this.hits,
@@ -76,6 +77,8 @@ namespace GALMEZO.Core.Devices
                 defaultTeam = this.defaultTeam,
                 team = this.team
             };
+            Core.Instance.PropertyChanged -= clone.Core_PropertyChanged;
+            return clone;
         }
         public void SetClonedTeam(Scripts.Team clonedTeam, Scripts.Team clonedDefaultTeam)
         {
@@ -222,6 +225,9 @@ namespace GALMEZO.Core.Devices
 				newGameSet.shoots = shoots;
 				newGameSet.hits = hits;
 				newGameSet.frags = frags;
+				newGameSet.Captures = Captures;
+				newGameSet.penalty = penalty;
+				newGameSet.penaltyCount = penaltyCount;
 				newGameSet.rating = rating;
 				newGameSet.lastScoreAdded = lastScoreAdded;
 				newGameSet.lastScoreAction = lastScoreAction;

@@ -224,6 +224,7 @@ namespace GALMEZO.Core.Scripts
                     };
                     ConfigurationSettings.waveChannel32 = wave;
                     WaveOut.Init(wave);
+                    WaveOut.PlaybackStopped += (s, a) => wave.Dispose();
                     WaveOut.PlaybackStopped += WavePlayerOnPlaybackStopped;
                     WaveOut.Play();
                     return TaskCompletionSource.Task;

@@ -214,10 +214,9 @@ namespace GALMEZO.Core.Scripts
                 {
                     timer.Dispose();
 
-                    if (State == CounterState.Running)
-                    {
-                        doRun();
-                    }
+                    if (State != CounterState.Running) return;
+
+                    doRun();
                 }
 
                 add(1);
@@ -239,7 +238,7 @@ namespace GALMEZO.Core.Scripts
             {
                 if (!(obj is Counter)) throw new ArgumentException();
 
-                return obj.Equals(this) ? 0 : -1;
+                return obj.Equals(this) ? 0 : Game.Counters.IndexOf(this).CompareTo(Game.Counters.IndexOf((Counter)obj));
             }
             catch
             {

@@ -812,7 +812,7 @@ namespace GALMEZO.Core.Scripts
 
                 element.SetAttribute("SERIALIZATION_VERSION", SERIALIZATION_VERSION.ToString());
                 element.SetAttribute("timeToStartInSec", timeToStartInSec.ToString());
-                element.SetAttribute("roundTime", roundTime.TotalSeconds.ToString());
+                element.SetAttribute("roundTime", roundTime.TotalSeconds.ToString(System.Globalization.CultureInfo.InvariantCulture));
                 element.SetAttribute("teamsCount", teamsCount.ToString());
                 element.SetAttribute(nameof(Cost), Cost.ToString(System.Globalization.CultureInfo.InvariantCulture));
                 element.SetAttribute(nameof(Order), Order.ToString());

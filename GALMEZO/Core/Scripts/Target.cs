@@ -216,7 +216,7 @@ namespace GALMEZO.Core.Scripts
                 throw;
             }
         }
-        protected Target(ITarget parent) : this(parent.Game)
+        protected Target(ITarget parent) : this(parent?.Game)
         {
             try
             {

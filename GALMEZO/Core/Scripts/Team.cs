@@ -179,7 +179,7 @@ namespace GALMEZO.Core.Scripts
             protected set
             {
                 selectedDevice = value;
-                this.NotifyPropertyChanged(PropertyChanged, "selectedDevice");
+                this.NotifyPropertyChanged(PropertyChanged, nameof(SelectedDevice));
             }
         }
 
@@ -714,7 +714,7 @@ namespace GALMEZO.Core.Scripts
             {
                 if (obj is Team)
                 {
-                    return (obj.Equals(this) ? 0 : -1);
+                    return (obj.Equals(this) ? 0 : teamNumber.CompareTo(((Team)obj).teamNumber));
                 }
 
                 throw new ArgumentException();

@@ -143,6 +143,7 @@ namespace GALMEZO.Core.Sounds
 
                 _wavePlayer = new WaveOut() ;
                 _wavePlayer.PlaybackStopped += WavePlayerOnPlaybackStopped;
+                _wavePlayer.PlaybackStopped += (s, a) => stream.Dispose();
                 var waveFormat = new NAudio.Wave.WaveFormat(14000, 8, 1);
 
                 var waveStream = new RawSourceWaveStream(stream, waveFormat);

@@ -41,7 +41,7 @@ namespace GALMEZO.Views.Dialogs
                 gameSet.PropertyChanged += GameSet_PropertyChanged;
             }
 
-            private void GameSet_PropertyChanged(object sender, PropertyChangedEventArgs e)
+            internal void GameSet_PropertyChanged(object sender, PropertyChangedEventArgs e)
             {
                 if (e.PropertyName.Equals(nameof(GameSet.isOn)))
                 {
@@ -57,6 +57,15 @@ namespace GALMEZO.Views.Dialogs
             InitializeComponent();
             GameSetWrappers = Core.Core.Instance.gameSets.Select(g => new CheckedGameSetWrapper(g)).ToImmutableArray();
             DataContext = this;
+        }
+
+        public override void OnClose()
+        {
+            base.OnClose();
+            foreach (var g in GameSetWrappers)
+            {
+                g.GameSet.PropertyChanged -= g.GameSet_PropertyChanged;
+            }
         }
 
         private async void Write_Click(object sender, RoutedEventArgs e)

@@ -97,6 +97,7 @@ namespace GALMEZO.Views.Dialogs
             var reader = new MediaFoundationReader(GetResourceSoundTmpFile(selectedIndex).FullName);
             _wavePlayer.Init(reader);
             _wavePlayer.PlaybackStopped += WavePlayerOnPlaybackStopped;
+            _wavePlayer.PlaybackStopped += (s, a) => reader.Dispose();
             _wavePlayer.Play();
         }
 

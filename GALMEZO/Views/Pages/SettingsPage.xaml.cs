@@ -485,7 +485,8 @@ namespace GALMEZO.Views.Pages
                                           await loadLastVersionInfo();
                                           tcsCheckerDone?.TrySetResult( true );
                                       }
-                                      catch (Exception) {
+                                      catch (Exception x) {
+                                          tcsCheckerDone?.TrySetException( x );
                                       }
 
                                       await Task.WhenAny( Task.Delay( 10 * 60 * 1000 ), tcsCheckerDelay.Task );
@@ -517,6 +518,7 @@ namespace GALMEZO.Views.Pages
                     client.Headers.Add( "UniqueClientId", GlobalSettings.Instance.LicenceKey );
                     var response = await client.GetResponseAsync().ConfigureAwait( false );
                     var xmlResponse = XDocument.Parse( new StreamReader( response.GetResponseStream(), System.Text.Encoding.UTF8 ).ReadToEnd() ).Root;
+                    response.Dispose();
                     Version version = new Version( xmlResponse.Element( "Major" ).Value.ToInt32(), xmlResponse.Element( "Minor" ).Value.ToInt32(),
                                                    xmlResponse.Element( "Build" ).Value.ToInt32(), xmlResponse.Element( "Revision" ).Value.ToInt32() );
                     if ( AvailableVersion < version || ( AvailableVersion <= version && string.IsNullOrWhiteSpace( FilePath ) ) ) {
@@ -525,6 +527,7 @@ namespace GALMEZO.Views.Pages
                         client.Headers.Add( "UniqueClientId", GlobalSettings.Instance.LicenceKey );
                         response = await client.GetResponseAsync().ConfigureAwait( false );
                         xmlResponse = XDocument.Parse( new StreamReader( response.GetResponseStream(), System.Text.Encoding.UTF8 ).ReadToEnd() ).Root;
+                        response.Dispose();
                         version = new Version( xmlResponse.Element( "Major" ).Value.ToInt32(), xmlResponse.Element( "Minor" ).Value.ToInt32(), xmlResponse.Element( "Build" ).Value.ToInt32(),
                                                xmlResponse.Element( "Revision" ).Value.ToInt32() );
                         var file = xmlResponse.Element( "FilePath" ).Value;

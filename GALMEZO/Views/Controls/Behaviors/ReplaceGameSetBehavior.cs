@@ -58,7 +58,7 @@ namespace GALMEZO.Views.Controls.Behaviors
             AssociatedObject.Click -= AssociatedObject_Click;
         }
 
-        private void AssociatedObject_Click(object sender, RoutedEventArgs e)
+        private async void AssociatedObject_Click(object sender, RoutedEventArgs e)
         {
             if (DropDownButton != null)
             {
@@ -67,7 +67,7 @@ namespace GALMEZO.Views.Controls.Behaviors
 
             if (Previous != null && Replacement != null)
             {
-                Previous.ReplaceByAsync(Replacement);
+                await Previous.ReplaceByAsync(Replacement);
             }
         }
     }
