@@ -199,6 +199,8 @@ namespace GALMEZO.Core.Devices
 					rating = 0;
 					Captures = 0;
 					placeByRating = 0;
+					penalty = 0;
+					penaltyCount = 0;
 				}
 				isReplacement = false;
 				playerState = PlayerState.Normal;
